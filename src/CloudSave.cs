@@ -207,7 +207,7 @@ public static class CloudSave {
 					_cloudSyncBuffer[dataKey] = dataString;
 
 					// prompt cloud sync after ui loaded
-					if (!GameUI.Instance.LoadedSplashScene)
+					if (GameUI.Instance.LoadedSplashScene)
 					{
 						HandleUIReady();
 					}

@@ -527,7 +527,7 @@ public class GameUI : View {
 		MasterAudio.PlaySoundAndForget(Instance.ButtonSound);
 	}
 
-	public void ShowPopupUI(string Message, string ConfirmText, string CancelText, Action OnConfirm, Action OnCancel)
+	public void ShowPopupUI(string Message, string ConfirmText, string CancelText, Action OnConfirm = null, Action OnCancel = null)
 	{
 		Popup.Show(Message, ConfirmText, CancelText, OnConfirm, OnCancel);
 	}

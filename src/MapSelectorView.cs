@@ -1721,7 +1721,7 @@ public class MapSelectorView : View
             {
                 return;
             }
-            Multiplayer.PlayMatch(match);
+            PlayMatch(match);
         }
         else
         {

@@ -81,7 +81,7 @@ public class Multiplayer {
         }
     }
 
-    public static void PlayMatch(MatchData match, bool loadScene) {
+    public static void PlayMatch(MatchData match, bool loadScene = false) {
         CurrentMatch = match;
         CurrentMatch.PlayMatch(loadScene);
     }

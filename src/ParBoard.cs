@@ -24,7 +24,7 @@ public class ParBoard : MonoBehaviour {
   /// Scores for holes played so far are written into ScoreItems, as strokes or as strokes against
   /// par. Secret holes are skipped, so their cells are never written here.
   /// </summary>
-  public void UpdateForPlayerCourse(PlayerInfo Player, CourseData Course, HoleData CurrentHole) {
+  public void UpdateForPlayerCourse(PlayerInfo Player, CourseData Course, HoleData CurrentHole = null) {
     int parForCompleted = 0;
     int totalScore = 0;
     int currentItem = -1;

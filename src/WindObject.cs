@@ -1,4 +1,3 @@
-using DigitalOpus.MB.Core;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

@@ -1,0 +1,10 @@
+// Stand-in for GooglePlayTBM (game services plugin): the opponent picker creates a new match with open slots, as the matchmaker's FindMatch does.
+using SA.Common.Pattern;
+
+public class GooglePlayTBM : Singleton<GooglePlayTBM>
+{
+    public void StartSelectOpponentsView(int minOpponents, int maxOpponents, bool allowAutomatch)
+    {
+        TBM.Matchmaker.FindMatch(minOpponents + 1, maxOpponents + 1, null);
+    }
+}

@@ -1,0 +1,13 @@
+// Stand-in for UnityEngine.Debug (Unity engine): the console log, written to standard error only when UNITY_LOG is set.
+using System;
+
+namespace UnityEngine
+{
+    public static class Debug
+    {
+        public static void Log(object message)
+        {
+            if (Environment.GetEnvironmentVariable("UNITY_LOG") != null) Console.Error.WriteLine(message);
+        }
+    }
+}

@@ -1,0 +1,23 @@
+// Stand-in for UnityEngine.Events.UnityEvent (Unity engine): a list of callbacks invoked in order.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Events
+{
+    [Serializable]
+    public class UnityEvent
+    {
+        // Instantiate copies this list and points callbacks on cloned objects at the clones.
+        readonly List<UnityAction> calls = new List<UnityAction>();
+
+        public void AddListener(UnityAction call)
+        {
+            calls.Add(call);
+        }
+
+        public void Invoke()
+        {
+            foreach (UnityAction call in calls.ToArray()) call();
+        }
+    }
+}
