@@ -141,6 +141,12 @@ namespace UnityEngine
         // For tests: every object goes (without messages) and all engine state starts over.
         public static void Reset()
         {
+            // As when the player quits: live objects get OnDisable and OnDestroy first.
+            pendingLoad = null;
+            foreach (GameObject go in objects.ToArray())
+            {
+                if (!go.destroyed && !go.isAsset && go.transform.parent == null) DestroyGameObject(go);
+            }
             foreach (GameObject go in objects)
             {
                 go.destroyed = true;
