@@ -4,7 +4,7 @@ using UnityEngine;
 
 /// <summary>
 /// The placeholder assets a build would ship: the game data with two courses of three holes (the
-/// second locked behind stars), the surfaces, the tutorials and the quality levels.
+/// first with a secret fourth, the second locked behind stars), the surfaces, the tutorials, the achievements and the quality levels.
 /// </summary>
 public class Assets
 {
@@ -14,6 +14,7 @@ public class Assets
     public GameData GameData;
     public SurfaceData Fairway;
     public SurfaceData Green;
+    public HoleData SecretHole;
 
     public static Assets Create()
     {
@@ -33,7 +34,14 @@ public class Assets
         cheat.Holes = new HoleData[] { cheat.Holes[0] };
         cheat.Holes[0].Scene = data.CheatUnlockScene;
         cheat.Holes[0].GivesStars = false;
-        data.Courses = new CourseData[] { Course(1, 0), Course(2, 6), cheat };
+        // The first course ends with a secret hole, unlisted until found.
+        CourseData first = Course(1, 0);
+        a.SecretHole = ScriptableObject.CreateInstance<HoleData>();
+        a.SecretHole.name = a.SecretHole.Scene = "Course1Hole4";
+        a.SecretHole.IsSecret = true;
+        a.SecretHole.IsVisibleWhenHidden = false;
+        first.Holes = new HoleData[] { first.Holes[0], first.Holes[1], first.Holes[2], a.SecretHole };
+        data.Courses = new CourseData[] { first, Course(2, 6), cheat };
 
         List<TutorialData> tutorials = new List<TutorialData>();
         foreach (TutorialData.TutorialType type in Enum.GetValues(typeof(TutorialData.TutorialType)))
@@ -42,9 +50,19 @@ public class Assets
             tutorial.name = type.ToString();
             tutorial.Type = type;
             tutorial.Text = "LOC_TUTORIAL_" + type.ToString().ToUpperInvariant();
+            if (type == TutorialData.TutorialType.CameraLookHoriz)
+            {
+                // On a gamepad this tutorial is the free-look one.
+                tutorial.ControllerText = "LOC_TUTORIAL_FREELOOK";
+            }
             tutorials.Add(tutorial);
         }
         data.Tutorials = tutorials.ToArray();
+        // A hole in one, any secret hole found, any course's bronze time beaten.
+        AchievementCompleteHoles holeInOne = NewAchievement<AchievementCompleteHoles>("HoleInOne");
+        holeInOne.HoleInOne = true;
+        data.Achievements = new Achievement[] { holeInOne, NewAchievement<AchievementFindSecretHoles>("FindSecretHole"),
+            NewAchievement<AchievementBeatTime>("BeatBronzeTime") };
         a.GameData = data;
 
         Quality("Low", false, false);
@@ -80,6 +98,14 @@ public class Assets
             course.Holes[i] = hole;
         }
         return course;
+    }
+
+    private static T NewAchievement<T>(string id) where T : Achievement
+    {
+        T achievement = ScriptableObject.CreateInstance<T>();
+        achievement.name = id;
+        achievement.UniqueID = id;
+        return achievement;
     }
 
     private static SurfaceData Surface(string name, bool stickToSurface, float friction)

@@ -8,13 +8,16 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Unity's part: boots the game, then carries out one command a line (frames, taps, drags,
-/// button handlers, keys) and says what the screen shows.
+/// button handlers, keys, pad buttons and sticks) and says what the screen shows.
 /// </summary>
 public class GameHost
 {
     public const float FrameTime = 1f / 30f;
 
     public bool QuitRequested { get; private set; }
+
+    // What the camera last said of the cancel-shot prompt, which no screen of the game draws.
+    private bool _cancelPrompt;
 
     /// <summary>
     /// Registers the scenes and loads the boot scene. dataFolder, when given, keeps the
@@ -28,6 +31,7 @@ public class GameHost
         {
             PlayerPrefs.UseFolder(dataFolder);
         }
+        PlayerCamera.OnShowCancelShotPromptChanged += show => _cancelPrompt = show;
         Scenes.Register(Assets.Create());
         Engine.LoadScene(Assets.BootScene);
     }
@@ -57,8 +61,13 @@ public class GameHost
                     Frames(1);
                     return string.Empty;
                 case "drag":
+                case "hold":
                     Drag(new Vector3(Float(args, 1), Float(args, 2), 0f), new Vector3(Float(args, 3), Float(args, 4), 0f),
-                        args.Length > 5 ? Int(args, 5) : 10);
+                        args.Length > 5 ? Int(args, 5) : 10, args[0] == "drag");
+                    return string.Empty;
+                case "release":
+                    Input.SetMouseButton(0, false);
+                    Frames(1);
                     return string.Empty;
                 case "press":
                     return Press(Word(args, 1), args.Length > 2 ? Int(args, 2) : 0);
@@ -74,6 +83,9 @@ public class GameHost
                 case "button":
                     Input.PressButton(Word(args, 1));
                     Frames(1);
+                    return string.Empty;
+                case "axis":
+                    Input.SetAxis(Word(args, 1), Float(args, 2));
                     return string.Empty;
                 case "screen":
                     int width = Int(args, 1);
@@ -105,9 +117,9 @@ public class GameHost
     }
 
     /// <summary>
-    /// Mouse down at from, moved to to in steps frames (one frame each), then released.
+    /// Mouse down at from, moved to to in steps frames (one frame each), then released unless held.
     /// </summary>
-    private void Drag(Vector3 from, Vector3 to, int steps)
+    private void Drag(Vector3 from, Vector3 to, int steps, bool release)
     {
         Input.SetMousePosition(from);
         Input.SetMouseButton(0, true);
@@ -117,8 +129,11 @@ public class GameHost
             Input.SetMousePosition(Vector3.Lerp(from, to, (float)i / steps));
             Frames(1);
         }
-        Input.SetMouseButton(0, false);
-        Frames(1);
+        if (release)
+        {
+            Input.SetMouseButton(0, false);
+            Frames(1);
+        }
     }
 
     /// <summary>
@@ -158,7 +173,8 @@ public class GameHost
 
     /// <summary>
     /// The loaded scene, each visible text (object name and text) and, on a hole, the ball's
-    /// place on screen, whether it rests and the strokes.
+    /// place on screen, whether it rests, the strokes, the play (ShowPlay) and the level objects
+    /// present.
     /// </summary>
     private string Show()
     {
@@ -178,8 +194,62 @@ public class GameHost
             sb.Append(string.Format(CultureInfo.InvariantCulture, "ball: {0:0},{1:0} on screen\n", p.x, p.y));
             sb.Append("resting: ").Append(rig.Ball.IsResting() ? "true" : "false").Append('\n');
             sb.Append("strokes: ").Append(GameScene.CurrentScore).Append('\n');
+            ShowPlay(sb, rig);
+            List<string> objects = new List<string>();
+            foreach (MonoBehaviour b in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())
+            {
+                if (b is WindObject || b is Windmill || b is WaterBlock || b is TerrainProp || b is SmashObject ||
+                    b is SecretObject || b is MovingBlock || b is RainObject)
+                {
+                    objects.Add(b.GetType().Name);
+                }
+            }
+            if (objects.Count > 0)
+            {
+                objects.Sort(StringComparer.Ordinal);
+                sb.Append("objects: ").Append(string.Join(", ", objects)).Append('\n');
+            }
         }
         return sb.ToString();
+    }
+
+    // The ball's place and surface, the camera, the flag and, while aiming, the aim line, the
+    // impact marker and the cancel prompt.
+    private void ShowPlay(StringBuilder sb, PlayerCamera rig)
+    {
+        GolfBall ball = rig.Ball;
+        Vector3 b = ball.transform.position;
+        sb.Append(string.Format(CultureInfo.InvariantCulture, "ball at: {0:0.00},{1:0.00},{2:0.00} on {3}\n", b.x, b.y, b.z,
+            ball.CurrentBlock != null ? ball.CurrentBlock.SurfaceType.ToString() : "nothing"));
+        if (ball.IsOutOfBounds())
+        {
+            sb.Append("out of bounds\n");
+        }
+        Vector3 angles = rig.transform.eulerAngles;
+        sb.Append(string.Format(CultureInfo.InvariantCulture, "camera: yaw {0:0} pitch {1:0} height {2:0.0}\n",
+            angles.y, angles.x, rig.CameraObj.transform.localPosition.magnitude));
+        foreach (GolfHole hole in UnityEngine.Object.FindObjectsOfType<GolfHole>())
+        {
+            if (hole.SecretHole == null && hole.FlagPole != null)
+            {
+                sb.Append("flag: ").Append(hole.FlagPole.activeSelf ? "shown" : "hidden").Append('\n');
+            }
+        }
+        LineRenderer line = rig.PredictionArc;
+        if (line.gameObject.activeSelf && line.positionCount > 0)
+        {
+            Vector3 end = line.GetPosition(line.positionCount - 1);
+            sb.Append(string.Format(CultureInfo.InvariantCulture, "aim line: to {0:0.00},{1:0.00},{2:0.00}\n", end.x, end.y, end.z));
+        }
+        if (rig.ImpactProjector.gameObject.activeSelf)
+        {
+            Vector3 m = rig.ImpactProjector.transform.position;
+            sb.Append(string.Format(CultureInfo.InvariantCulture, "impact marker: over {0:0.00},{1:0.00}\n", m.x, m.z));
+        }
+        if (_cancelPrompt)
+        {
+            sb.Append("cancel prompt: shown\n");
+        }
     }
 
     // The text's own alpha times that of every CanvasGroup above it.

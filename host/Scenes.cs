@@ -18,6 +18,13 @@ public static class Scenes
     private const int BallTile = 2;
     private const int BallToHole = 3;
     private const float BallScale = 0.15f;
+    // The holes with level objects and with rain.
+    private const string LevelObjectsScene = "Course1Hole3";
+    private const string RainScene = "Course2Hole1";
+    // The hole with the entrance to the secret hole.
+    private const string SecretEntranceScene = "Course1Hole2";
+    // The hole with out-of-bounds ground.
+    private const string OutOfBoundsScene = "Course1Hole1";
 
     public static void Register(Assets assets)
     {
@@ -59,21 +66,50 @@ public static class Scenes
         {
             ui.SplashScreenUIPrefab = Blank.Make<SplashScreenUI>("SplashScreenUI", null);
             ui.SplashScreenUIPrefab.NextScene = assets.GameData.CourseSelectorScene;
-            ui.InGameUIPrefab = Blank.Make<InGameView>("InGameView", null);
+            InGameView inGame = Blank.Make<InGameView>("InGameView", null);
+            // A scorecard for each player, its name with a shadow.
+            Array.Resize(ref inGame.PlayerBoards, GameScene.MAX_PLAYERS);
+            for (int i = 0; i < inGame.PlayerBoards.Length; ++i)
+            {
+                inGame.PlayerBoards[i] = inGame.PlayerBoards[i] ?? Blank.Make<ParBoard>("PlayerBoards" + i, inGame.transform);
+                inGame.PlayerBoards[i].PlayerNameText.gameObject.AddComponent<Shadow>();
+            }
+            ui.InGameUIPrefab = inGame;
             MapSelectorView map = Blank.Make<MapSelectorView>("MapSelectorView", null);
             // Panel contents go inside their panels; the info panel opens on its button.
             Blank.Move(map, map.CourseCanvasGroup, "Championship", "TimedMode", "TargetTime", "FreePlay", "CourseInfo", "BestTime", "CancelCourseInfo");
             Blank.Move(map, map.CourseLockedPrompt, "CourseLockedText");
+            // The course panel's content sits in its landscape or its portrait place.
+            View.OrientationItem panelContent = new View.OrientationItem();
+            panelContent.Item = map.CourseInfoContent;
+            panelContent.LandscapeParent = (RectTransform)map.CourseInfoLandscapePanel;
+            panelContent.PortraitParent = (RectTransform)map.CourseInfoPortraitPanel;
+            map.OrientationItems.Add(panelContent);
             Blank.Move(map, map.SubOptions, "Quality", "Audio", "Leaderboard");
             Blank.Move(map, map.InfoPanel.transform, "CheatUnlock", "InfoPage", "StatsPage", "StatsButton",
-                "ShowTouches", "HideTouches", "InfoBack", "Privacy", "Support", "ResetStats", "ResetAchievements");
-            Blank.Move(map, map.StatsPageContents.transform, "StatsGrid");
+                "ShowTouches", "HideTouches", "InfoBack", "Privacy", "Support", "ResetAchievements");
+            Blank.Move(map, map.StatsPageContents.transform, "StatsGrid", "ResetStats");
             Blank.Move(map, map.LanguagePanel.transform, "LanguageGridTV", "LanguageBack");
+            // The multiplayer screen: the mode choice, the match list and the selected match's info.
+            Blank.Move(map, map.MPGameInfoContentsGroup.transform, "YourMPGame", "TheirMPGame", "MPMatchName", "WaitForMatch", "PlayMatch", "QuitMatch");
+            Blank.Move(map, map.MPGameInfoGroup.transform, "MPGameInfoContents", "GetMatchInfo");
+            Blank.Move(map, map.MPGamesListGroup.transform, "MPGamesHolder", "MPGamesSpinner", "RefreshMatches");
+            Blank.Move(map, map.MPChooseModeGroup.transform, "PlayOffline", "PlayOnline");
+            Blank.Move(map, map.MPScreen.transform, "MPChooseMode", "MPChooseNumPlayers", "MPGamesList", "MPGameInfoGroup", "AwaitingConnection");
+            Blank.Move(map, map.MPChooseCourse.transform, "MPGameType");
             map.CreditsText.transform.SetParent(Blank.Make<ScrollRect>("Credits", map.InfoPageContents.transform).transform, false);
+            // A flag for each language of the table; the panel holds a button for each other one.
+            map.LanguageSprites = new MapSelectorView.LanguageSprite[] { Language("English"), Language("French") };
+            for (int i = map.LanguageSprites.Length - 1; i < map.OtherLanguageButtonIcons.Length; ++i)
+            {
+                UnityEngine.Object.DestroyImmediate(map.OtherLanguageButtonIcons[i].gameObject);
+            }
+            Array.Resize(ref map.OtherLanguageButtonIcons, map.LanguageSprites.Length - 1);
             foreach (Image icon in map.OtherLanguageButtonIcons)
             {
                 icon.transform.SetParent(Blank.Make<Button>("Language", map.LanguageGridTV).transform, false);
             }
+            map.HideTouchesButton.gameObject.SetActive(false);
             map.InfoPanel.SetActive(false);
             ui.MapSelectorUIPrefab = map;
         });
@@ -87,6 +123,15 @@ public static class Scenes
         {
             indicator.gameObject.SetActive(false);
         }
+    }
+
+    private static MapSelectorView.LanguageSprite Language(string language)
+    {
+        MapSelectorView.LanguageSprite entry = new MapSelectorView.LanguageSprite();
+        entry.Language = language;
+        entry.LanguageIconSource = new Sprite();
+        entry.LanguageIconSource.name = language;
+        return entry;
     }
 
     private static GameObject Kept(string name)
@@ -156,6 +201,11 @@ public static class Scenes
         ball.Collider = ballCollider;
         ball.Renderer = ballGo.AddComponent<MeshRenderer>();
         Blank.Fill(ball);
+        ball.HitBallSound = "HitBall";
+        ball.HitBallStrongSound = "HitBallStrong";
+        ball.HitBallWeakSound = "HitBallWeak";
+        ball.PuttSound = "Putt";
+        ball.PuttWeakSound = "PuttWeak";
 
         Rig(ball, start);
 
@@ -204,6 +254,187 @@ public static class Scenes
         GolfHole hole = holeGo.AddComponent<GolfHole>();
         hole.UnlocksAllHolesCheat = unlocksAllHolesCheat;
         Blank.Fill(hole);
+
+        if (Engine.ActiveSceneName == SecretEntranceScene)
+        {
+            // Off the ball's row, two tiles beside the flag.
+            GameObject secretGo = new GameObject("SecretEntrance");
+            secretGo.layer = holeGo.layer;
+            secretGo.transform.SetParent(root.transform, false);
+            secretGo.transform.localPosition = holeGo.transform.localPosition + new Vector3(0f, 0f, -2f);
+            secretGo.AddComponent<SphereCollider>().isTrigger = true;
+            secretGo.GetComponent<SphereCollider>().radius = trigger.radius;
+            GolfHole entrance = secretGo.AddComponent<GolfHole>();
+            entrance.SecretHole = assets.SecretHole;
+            Blank.Fill(entrance);
+        }
+
+        if (Engine.ActiveSceneName == OutOfBoundsScene)
+        {
+            OutOfBounds(assets, root.transform, config);
+        }
+
+        if (Engine.ActiveSceneName == LevelObjectsScene)
+        {
+            LevelObjects(assets, terrain, hole);
+        }
+        else if (Engine.ActiveSceneName == RainScene)
+        {
+            new GameObject("Rain").AddComponent<RainObject>();
+        }
+    }
+
+    /// <summary>
+    /// The windy hole's level objects, off the ball's row: wind, a windmill, a water tile, a tile
+    /// of long grass, a tree, a crate that the ball smashes, two secrets to find and a block that
+    /// moves with the terrain.
+    /// </summary>
+    private static void LevelObjects(Assets assets, Terrain terrain, GolfHole hole)
+    {
+        Transform root = terrain.transform;
+        TerrainConfig config = terrain.TerrainConfig;
+        hole.WindyFlagSound = "Flag_Wind";
+
+        WindObject wind = Child<WindObject>("Wind", null);
+        wind.transform.position = new Vector3(5f, 3f, 3.5f);
+        wind.WindParticles = Child<ParticleSystem>("WindParticles", wind.transform);
+
+        Windmill windmill = Child<Windmill>("Windmill", null);
+        windmill.transform.position = new Vector3(8.5f, 0f, 0.5f);
+        windmill.SpinTarget = Child<MeshFilter>("Sails", windmill.transform).transform;
+        windmill.CreakSound = "Windmill_Creak";
+        windmill.SpinLoopSound = "Windmill_Loop";
+
+        // The water tile gets its water block as the level editor gives it one.
+        WaterBlock water = null;
+        Engine.BuildAssets(() =>
+        {
+            water = Child<WaterBlock>("WaterBlock", null);
+            water.UID = 1;
+            water.Replacement = water.gameObject.AddComponent<WaterBlockReplacement>();
+            water.Replacement.Filter = Drawn("Surface", water.transform);
+            water.Replacement.FringesFilter = Drawn("Fringes", water.transform);
+            water.Replacement.EdgesFilter = Drawn("Edges", water.transform);
+        });
+        TerrainTile waterTile = Tile(TerrainTile.ETileType.Water, 3, null);
+        waterTile.Block = water;
+        config.TerrainTiles.Add(waterTile);
+        config.TerrainTiles.Add(Tile(TerrainTile.ETileType.LongGrass, 4, assets.Fairway));
+        TerrainBlock pond = Block(root, 9, 6);
+        pond.TileIndex = 3;
+        pond.UpdateSurface();
+        TerrainBlock rough = Block(root, 1, 6);
+        rough.TileIndex = 4;
+        rough.SurfaceType = TerrainTile.ETileType.LongGrass;
+        // Raised with the level editor's tool on a mesh of its own: ground is never below 0.5.
+        rough.Filter.sharedMesh = rough.MeshHits.sharedMesh = TileMesh();
+        rough.SetHeight(rough.transform.position + new Vector3(0.5f, 0f, 0.5f), 0.5f, 1f, 2f, 5f);
+        terrain.GrassParticles = Child<ParticleSystem>("Grass", null);
+
+        TerrainProp tree = Trigger("Tree", new Vector3(7.5f, 0f, 0.5f), root).AddComponent<TerrainProp>();
+        tree.gameObject.layer = LayerMask.NameToLayer("Tree");
+        tree.Block = Block(root, 7, 0);
+        tree.Block.Trees.Add(tree);
+        tree.ImpactFx = Child<ParticleSystem>("ImpactFx", tree.transform);
+        tree.BounceFx = Child<ParticleSystem>("BounceFx", tree.transform);
+
+        SmashObject crate = Trigger("Crate", new Vector3(4.5f, 0.2f, 1.5f), null).AddComponent<SmashObject>();
+        crate.DestroyFx = Fx(crate.transform);
+        crate.MeshFilter = crate.GetComponent<MeshFilter>();
+
+        SecretObjectController secrets = Child<SecretObjectController>("Secrets", null);
+        Engine.BuildAssets(() =>
+        {
+            secrets.Prefab = Trigger("Pumpkin", Vector3.zero, null).AddComponent<SecretObject>();
+            secrets.Prefab.DestroyFx = Fx(secrets.Prefab.transform);
+            secrets.Prefab.MeshFilter = secrets.Prefab.GetComponent<MeshFilter>();
+        });
+        secrets.Count = 2;
+        secrets.NumNeededToFind = 2;
+        secrets.HoleToUnlock = ScriptableObject.CreateInstance<HoleData>();
+        secrets.HoleToUnlock.name = "SecretHole";
+        secrets.HoleToUnlock.IsSecret = true;
+        for (int id = 0; id < secrets.Count; ++id)
+        {
+            SecretObjectSpawner spawner = Child<SecretObjectSpawner>("Secret " + id, null);
+            spawner.transform.position = new Vector3(6.5f + id, 0.2f, id == 0 ? 5.5f : 1.5f);
+            spawner.Id = id;
+        }
+
+        MovingBlock moving = Child<MovingBlock>("MovingBlock", null);
+        moving.transform.position = new Vector3(8.5f, 0f, 5.5f);
+        moving.TerrainParent = terrain;
+    }
+
+    /// <summary>
+    /// Out of bounds: the column of tiles behind the tee, and a region over the row on the ball's
+    /// left.
+    /// </summary>
+    private static void OutOfBounds(Assets assets, Transform root, TerrainConfig config)
+    {
+        config.TerrainTiles.Add(Tile(TerrainTile.ETileType.OutOfBounds, config.TerrainTiles.Count, assets.Fairway));
+        for (int z = 0; z < Depth + 2; ++z)
+        {
+            TerrainBlock block = Block(root, 0, z);
+            block.TileIndex = config.TerrainTiles.Count - 1;
+            block.SurfaceType = TerrainTile.ETileType.OutOfBounds;
+        }
+
+        // Its points are set before it wakes, which turns them into world points.
+        GameObject regionGo = new GameObject("Region");
+        regionGo.SetActive(false);
+        regionGo.layer = LayerMask.NameToLayer("EditorOnly");
+        regionGo.transform.SetParent(root, false);
+        regionGo.AddComponent<MeshRenderer>();
+        TerrainRegion region = regionGo.AddComponent<TerrainRegion>();
+        region.Points.Add(new Vector3(1f, 0f, Depth + 1));
+        region.Points.Add(new Vector3(Width + 2, 0f, Depth + 1));
+        region.Points.Add(new Vector3(Width + 2, 0f, Depth + 2));
+        region.Points.Add(new Vector3(1f, 0f, Depth + 2));
+        regionGo.SetActive(true);
+    }
+
+    // The terrain's tile at (x, z): its children are the tiles, column by column.
+    private static TerrainBlock Block(Transform terrain, int x, int z)
+    {
+        return terrain.GetChild(x * (Depth + 2) + z).GetComponent<TerrainBlock>();
+    }
+
+    // A new object holding a T, under parent or at the root.
+    private static T Child<T>(string name, Transform parent) where T : Component
+    {
+        GameObject go = new GameObject(name);
+        if (parent != null)
+        {
+            go.transform.SetParent(parent, false);
+        }
+        return go.AddComponent<T>();
+    }
+
+    private static MeshFilter Drawn(string name, Transform parent)
+    {
+        MeshFilter filter = Child<MeshFilter>(name, parent);
+        filter.gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Water"));
+        return filter;
+    }
+
+    // An object at position that the ball passes through (a trigger), with a mesh.
+    private static GameObject Trigger(string name, Vector3 position, Transform parent)
+    {
+        SphereCollider trigger = Child<SphereCollider>(name, parent);
+        trigger.isTrigger = true;
+        trigger.radius = 0.3f;
+        trigger.transform.position = position;
+        trigger.gameObject.AddComponent<MeshFilter>();
+        return trigger.gameObject;
+    }
+
+    // An object's break effect: an inactive particle group with its particles.
+    private static ParticleGroup Fx(Transform parent)
+    {
+        ParticleGroup fx = Child<ParticleSystem>(parent.name + "Fx", parent).gameObject.AddComponent<ParticleGroup>();
+        fx.gameObject.SetActive(false);
+        return fx;
     }
 
     /// <summary>

@@ -29,7 +29,7 @@ public class AchievementBeatTime : Achievement
                     for (int c = 0; c < GameScene.Instance.GameData.Courses.Length; ++c)
                     {
                         CourseData course = GameScene.Instance.GameData.Courses[c];
-                        if (course.BestTime < course.TargetTimeBronze)
+                        if (course.BestTime > 0 && course.BestTime <= course.TargetTimeBronze)
                             ++completed;
                     }
                     completed = Mathf.Min(completed, Count);
@@ -91,7 +91,7 @@ public class AchievementCompleteHoles : Achievement
                 for (int h = 0; h < course.Holes.Length; ++h)
                 {
                     HoleData check = course.Holes[h];
-                    bool qualified = true;
+                    bool qualified = check.BestScore > 0;
                     qualified &= ((!InSecretHoles) || check.IsSecret);
                     qualified &= (!HoleInOne || check.BestScore == 1);
                     qualified &= ((!BelowPar) || check.BestScore < check.Par);

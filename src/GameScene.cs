@@ -398,8 +398,8 @@ public class GameScene : MonoBehaviour
 			return GameData.CourseSelectorScene;
 		}
 
-		// Free play goes back to the course's hole selector.
-		return CurrentCourse.Scene;
+		// Free play goes back to the course's hole selector; a hidden course has none to show.
+		return CurrentCourse.IsHidden() ? GameData.CourseSelectorScene : CurrentCourse.Scene;
 	}
 
 	/// <summary>

@@ -59,9 +59,10 @@ public class UM_GameServiceManager : Singleton<UM_GameServiceManager>
         return _progress.TryGetValue(id, out percent) ? percent : 0f;
     }
 
+    // percent is the progress reached so far; progress never goes back.
     public void IncrementAchievement(string id, float percent)
     {
-        _progress[id] = Math.Min(100f, GetAchievementProgress(id) + percent);
+        _progress[id] = Math.Min(100f, Math.Max(GetAchievementProgress(id), percent));
     }
 
     public void UnlockAchievement(string id)

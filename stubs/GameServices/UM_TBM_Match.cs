@@ -106,6 +106,7 @@ public class UM_TBM_Match
         }
     }
 
+    // The match goes on for those still in it.
     private void Quit()
     {
         UM_TBM_Participant local = LocalParticipant;
@@ -113,6 +114,5 @@ public class UM_TBM_Match
         {
             local.Outcome = UM_TBM_Outcome.Quit;
         }
-        Status = UM_TBM_MatchStatus.COMPLETE;
     }
 }

@@ -138,24 +138,14 @@ namespace UnityEngine
             return !mb.destroyed && mb.started && mb.enabled && mb.gameObject.activeInHierarchy;
         }
 
-        // For tests: every object goes (without messages) and all engine state starts over.
+        // For tests: every object goes and all engine state starts over. As when the player quits,
+        // live objects get OnDisable and OnDestroy.
         public static void Reset()
         {
-            // As when the player quits: live objects get OnDisable and OnDestroy first.
             pendingLoad = null;
             foreach (GameObject go in objects.ToArray())
             {
-                if (!go.destroyed && !go.isAsset && go.transform.parent == null) DestroyGameObject(go);
-            }
-            foreach (GameObject go in objects)
-            {
-                go.destroyed = true;
-                foreach (Component c in go.components)
-                {
-                    c.destroyed = true;
-                    MonoBehaviour mb = c as MonoBehaviour;
-                    if (mb != null) mb.StopCoroutines();
-                }
+                if (go.transform.parent == null) DestroyGameObject(go);
             }
             objects.Clear();
             behaviours.Clear();

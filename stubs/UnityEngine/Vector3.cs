@@ -123,7 +123,8 @@ namespace UnityEngine
             return (float)Math.Acos(dot) * Mathf.Rad2Deg;
         }
 
-        // Normalizes normal, then makes tangent normalized and orthogonal to it.
+        // Normalizes normal, then makes tangent normalized and orthogonal to it. As in Unity, a NaN
+        // tangent stays NaN.
         public static void OrthoNormalize(ref Vector3 normal, ref Vector3 tangent)
         {
             normal = Normalize(normal);
@@ -134,7 +135,7 @@ namespace UnityEngine
                 // Tangent was parallel to normal (or zero): pick any orthogonal direction.
                 t = Cross(normal, Math.Abs(normal.x) < 0.9f ? right : up);
             }
-            tangent = Normalize(t);
+            tangent = t / t.magnitude;
         }
 
         public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
