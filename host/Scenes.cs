@@ -286,8 +286,8 @@ public static class Scenes
 
     /// <summary>
     /// The windy hole's level objects, off the ball's row: wind, a windmill, a water tile, a tile
-    /// of long grass, a tree, a crate that the ball smashes, two secrets to find and a block that
-    /// moves with the terrain.
+    /// of long grass, a tree, a crate that the ball smashes, two secrets to find (they unlock the
+    /// secret hole) and a block that moves with the terrain.
     /// </summary>
     private static void LevelObjects(Assets assets, Terrain terrain, GolfHole hole)
     {
@@ -351,9 +351,7 @@ public static class Scenes
         });
         secrets.Count = 2;
         secrets.NumNeededToFind = 2;
-        secrets.HoleToUnlock = ScriptableObject.CreateInstance<HoleData>();
-        secrets.HoleToUnlock.name = "SecretHole";
-        secrets.HoleToUnlock.IsSecret = true;
+        secrets.HoleToUnlock = assets.SecretHole;
         for (int id = 0; id < secrets.Count; ++id)
         {
             SecretObjectSpawner spawner = Child<SecretObjectSpawner>("Secret " + id, null);

@@ -210,7 +210,7 @@ public class PlayerCamera : GameObjectExt
 		_doneInitialCamera = false;
 
 		_shownLookVertTutorial = _passedLookVertTutorial = _passedLookHorizTutorial =
-			_passedLookFlagTutorial = _passedAimBallTutorial = GameData.ShownAimTutorial;
+			_passedLookFlagTutorial = _passedAimBallTutorial = _passedShootBallTutorial = GameData.ShownAimTutorial;
 		
 		_shownRiskyTutorial = _passedRiskyTutorial = GameData.ShownRiskyTutorial;
 		_showRiskyTutorial = _shownLookVertTutorial && !_shownRiskyTutorial;
@@ -1187,6 +1187,7 @@ public class PlayerCamera : GameObjectExt
 					{
 						if (!_passedShootBallTutorial)
 						{							
+							_passedShootBallTutorial = true;
 							GameData.ShownAimTutorial = true;
 							GameUI.Instance.TutorialUI.CompleteTutorial(null);
 						}

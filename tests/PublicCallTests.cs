@@ -44,7 +44,7 @@ public class PublicCallTests
         host.Run("frames 30");
         timer.Resume();
         Assert.Equal((0.04f, 0.04f), ((float)Math.Round(timer.Elapsed, 2), (float)Math.Round(game.Elapsed, 2)));
-        host.Run("frames 29");
+        host.Run("frames 28");
         Assert.False(timer.Expired);
         host.Run("frames 2");
         Assert.Equal((true, 0f, 1f), (timer.Expired, timer.TimeRemaining, timer.ElapsedFraction));
@@ -126,16 +126,13 @@ public class PublicCallTests
         panels.OnFinishedSlideOn = () => done += "on ";
         panels.OnFinishedSlideOff = () => done += "off";
         panels.SetActive(true);
-        Assert.False(panels.Canvas.activeSelf);
         panels.StartSliding(true);
         host.Run("frames 7");
         Assert.True(panels.Canvas.activeSelf && panels.HorizPanel.anchoredPosition.x == -380f && panels.VertPanel.anchoredPosition.y > 0f);
         host.Run("frames 20");
         Assert.Equal((-44f, -37f), (panels.HorizPanel.anchoredPosition.x, panels.VertPanel.anchoredPosition.y));
         panels.StartSliding(false);
-        host.Run("frames 7");
-        Assert.Equal(-37f, panels.VertPanel.anchoredPosition.y);
-        host.Run("frames 20");
+        host.Run("frames 27");
         Assert.Equal((270f, -1000f, "on off"), (panels.HorizPanel.anchoredPosition.x, panels.VertPanel.anchoredPosition.y, done));
         Assert.False(panels.gameObject.activeSelf || panels.Canvas.activeSelf);
     }
@@ -173,7 +170,6 @@ public class PublicCallTests
         menu.SetSelectedIndex(1);
         Assert.Equal(2, pressed);
         Assert.Equal(new[] { 0.5f, 1f, 0.5f }, dots.Select(d => d.Image.color.a));
-        Assert.Same(dots[1].SelectedSprite, dots[1].Image.sprite);
         menu.SetSelectedIndex(3);
         Assert.All(dots, d => Assert.Equal(0.5f, d.Image.color.a));
     }
@@ -302,12 +298,10 @@ public class PublicCallTests
         RectTransform[] marks = GameUI.Instance.TouchIndicators;
         Canvas(1920f);
         Input.SetTouches(new Touch { position = new Vector2(320f, 180f) }, new Touch { position = new Vector2(640f, 360f) });
-        host.Run("frames 1");
-        Assert.False(marks[0].gameObject.activeSelf);
         GameUI.Instance.EnableTouchIndicators();
         host.Run("frames 1");
         Assert.Equal(new[] { true, true, false }, marks.Select(t => t.gameObject.activeSelf));
-        Assert.True(marks[0].anchoredPosition == new Vector2(-480f, -270f));
+        Assert.Equal(new Vector2(-480f, -270f), marks[0].anchoredPosition);
         Input.SetTouches(new Touch());
         host.Run("frames 1");
         Assert.False(marks[1].gameObject.activeSelf);

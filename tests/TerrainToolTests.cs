@@ -5,7 +5,7 @@ using Xunit;
 
 public class TerrainToolTests
 {
-    // A sheet of 8 by 8 tiles of 64 pixels; tiles: edge (sheet tile 0), grass (10), water, out of bounds.
+    // A sheet of 8 by 8 tiles of 64 pixels; tiles: edge (sheet tile 0), grass (5), water, out of bounds.
     private static TerrainConfig Config()
     {
         World.Boot();
@@ -51,11 +51,6 @@ public class TerrainToolTests
         return verts.Select(i => (float)System.Math.Round(v[i].y, 4)).ToArray();
     }
 
-    private static void Near(Vector2 expected, Vector2 actual)
-    {
-        Assert.True((expected - actual).magnitude < 1e-4f, expected + " != " + actual);
-    }
-
     [Fact]
     public void UpdateSurfaceMapsTheTileFromTheSheetAndGivesWaterItsBlock()
     {
@@ -65,10 +60,8 @@ public class TerrainToolTests
         block.UpdateSurface();
         Assert.Same(config.TerrainTiles[1].SurfaceData.Material, block.MeshHits.sharedMaterial);
         Vector2[] uv = block.Filter.sharedMesh.uv;
-        // Sheet tile 5: column 5 of the top row, inset by 2 pixels (v wraps); the skirt's top right
-        // corner takes tile 0's.
-        Near(new Vector2(322f / 512f, 450f / 512f), new Vector2(uv[0].x, uv[0].y % 1f));
-        Near(new Vector2(62f / 512f, 1f), uv[47]);
+        // In pixels: sheet tile 5 (column 5, top row) inset by 2 (v wraps); the skirt's corner in tile 0.
+        Assert.Equal((322f, 450f, 62f, 512f), (uv[0].x * 512f, uv[0].y % 1f * 512f, uv[47].x * 512f, uv[47].y * 512f));
 
         block.TileIndex = 2;
         block.UpdateSurface();

@@ -127,6 +127,18 @@ public class TutorialTests
     }
 
     [Fact]
+    public void APuttOnALaterRunLeavesTheRiskyTutorialShowing()
+    {
+        string folder = World.NewDataFolder();
+        Save(folder, true, false, true);
+        GameHost host = Hole(folder);
+        string shown = host.Run("frames 30", "drag 640 360 640 290 10", "frames 60", "show");
+        Assert.Contains("strokes: 1", shown);
+        Assert.Contains(RiskyShot, shown);
+        Assert.False(GameData.ShownRiskyTutorial);
+    }
+
+    [Fact]
     public void SavedFlagsSkipEveryTutorialAndAimingWorksAtOnce()
     {
         string folder = World.NewDataFolder();
