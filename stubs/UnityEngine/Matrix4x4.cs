@@ -151,15 +151,6 @@ namespace UnityEngine
             }
         }
 
-        // Full projective transform of a point (divides by w).
-        public Vector3 MultiplyPoint(Vector3 point)
-        {
-            Vector3 v = MultiplyPoint3x4(point);
-            float w = m30 * point.x + m31 * point.y + m32 * point.z + m33;
-            w = 1f / w;
-            return new Vector3(v.x * w, v.y * w, v.z * w);
-        }
-
         // Affine transform of a point (ignores the bottom row).
         public Vector3 MultiplyPoint3x4(Vector3 point)
         {
@@ -167,15 +158,6 @@ namespace UnityEngine
                 m00 * point.x + m01 * point.y + m02 * point.z + m03,
                 m10 * point.x + m11 * point.y + m12 * point.z + m13,
                 m20 * point.x + m21 * point.y + m22 * point.z + m23);
-        }
-
-        // Transforms a direction (no translation).
-        public Vector3 MultiplyVector(Vector3 vector)
-        {
-            return new Vector3(
-                m00 * vector.x + m01 * vector.y + m02 * vector.z,
-                m10 * vector.x + m11 * vector.y + m12 * vector.z,
-                m20 * vector.x + m21 * vector.y + m22 * vector.z);
         }
 
         public static Matrix4x4 operator *(Matrix4x4 lhs, Matrix4x4 rhs)

@@ -72,12 +72,6 @@ namespace UnityEngine
             if (values.Remove(key)) Save();
         }
 
-        public static void DeleteAll()
-        {
-            values.Clear();
-            Save();
-        }
-
         public static void Save()
         {
             if (file == null) return;

@@ -10,11 +10,6 @@ namespace UnityEngine.Events
         // Instantiate copies this list and points callbacks on cloned objects at the clones.
         readonly List<UnityAction> calls = new List<UnityAction>();
 
-        public void AddListener(UnityAction call)
-        {
-            calls.Add(call);
-        }
-
         public void Invoke()
         {
             foreach (UnityAction call in calls.ToArray()) call();

@@ -7,11 +7,6 @@ namespace UnityEngine.SceneManagement
     {
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
 
-        public static Scene GetActiveScene()
-        {
-            return new Scene(Engine.ActiveSceneName);
-        }
-
         // The load happens at the end of the current frame; an unregistered name throws ArgumentException.
         public static AsyncOperation LoadSceneAsync(string sceneName)
         {
