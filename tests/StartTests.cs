@@ -15,9 +15,18 @@ public class StartTests
     [Fact]
     public void FreePlayReachesAHoleWhereAPuttRolls()
     {
-        GameHost host = World.ToFirstHole();
+        // A player who has seen the tutorials aims at once.
+        string folder = World.NewDataFolder();
+        World.Boot(folder);
+        GameData.ShownAimTutorial = GameData.ShownRiskyTutorial = GameData.PassedCancelTutorial = true;
+
+        GameHost host = World.ToFirstHole(folder);
         string shown = host.Run("show");
         Assert.Contains("scene: Course1Hole1", shown);
         Assert.Contains("strokes: 0", shown);
+
+        shown = host.Run("drag 640 360 640 250 10", "frames 2", "show");
+        Assert.Contains("strokes: 1", shown);
+        Assert.Contains("resting: false", shown);
     }
 }
