@@ -95,7 +95,23 @@ public class CourseData : ScriptableObject
 	}
 
 	/// <summary>
-	/// BestScore judged by HoleData's star rule, with the total par of the non-secret holes as par.
+	/// The total par of the non-secret holes.
+	/// </summary>
+	public int GetTotalPar()
+	{
+		int par = 0;
+		for (int i = 0; i < Holes.Length; ++i)
+		{
+			if (!Holes[i].IsSecret)
+			{
+				par += Holes[i].Par;
+			}
+		}
+		return par;
+	}
+
+	/// <summary>
+	/// BestScore judged by HoleData's star rule, with the total par as par.
 	/// </summary>
 	public int GetNumChampionshipStars()
 	{
@@ -103,14 +119,7 @@ public class CourseData : ScriptableObject
 		{
 			_wholeCourse = CreateInstance<HoleData>();
 		}
-		_wholeCourse.Par = 0;
-		for (int i = 0; i < Holes.Length; ++i)
-		{
-			if (!Holes[i].IsSecret)
-			{
-				_wholeCourse.Par += Holes[i].Par;
-			}
-		}
+		_wholeCourse.Par = GetTotalPar();
 		_wholeCourse.GivesStars = true;
 		_wholeCourse.BestScore = BestScore;
 		return _wholeCourse.GetNumStars();

@@ -88,7 +88,7 @@ public class GameData : ScriptableObject
     }
 
     /// <summary>
-    /// Read only here; like ToggleUIModeActivated, it is set in the stored preferences.
+    /// Set from the stored preferences, like ToggleUIModeActivated; the game never changes it.
     /// </summary>
     public static bool InvertAimDir
     {

@@ -409,15 +409,6 @@ public class GameScene : MonoBehaviour
 	private void CompleteCourse()
 	{
 		CourseData course = CurrentCourse;
-		int totalPar = 0;
-		for (int h = 0; h < course.Holes.Length; ++h)
-		{
-			if (!course.Holes[h].IsSecret)
-			{
-				totalPar += course.Holes[h].Par;
-			}
-		}
-
 		int champStarsBefore = course.GetNumChampionshipStars();
 		int timedStarsBefore = course.GetNumTimedModeStars();
 		bool firstScore = course.BestScore == 0;
@@ -458,7 +449,7 @@ public class GameScene : MonoBehaviour
 		}
 		else if (InChampionshipMode)
 		{
-			GA.FinishChampionship(beatScore, firstScore, totalPar, course.GetNumChampionshipStars() - champStarsBefore);
+			GA.FinishChampionship(beatScore, firstScore, course.GetTotalPar(), course.GetNumChampionshipStars() - champStarsBefore);
 		}
 
 		PlayerData.Save();

@@ -24,12 +24,9 @@ public static class MathHelper
         return (value - from) / (to - from);
     }
 
-    /// <summary>
-    /// GetFraction clamped to 0..1.
-    /// </summary>
     public static float InverseLerp(float from, float to, float value)
     {
-        return Mathf.Clamp01(GetFraction(value, from, to));
+        return Mathf.InverseLerp(from, to, value);
     }
 
     /// <summary>

@@ -11,8 +11,7 @@ public static class SocialConfig
 	public static event Action OnConnectionStatusEvent;
 
 	/// <summary>
-	/// silent: sign in without showing the services' own screens. The services' sign-in here has
-	/// no screens, so both ways connect the same.
+	/// silent is not used: sign-in is the same either way.
 	/// </summary>
 	public static void Connect(bool silent)
 	{
