@@ -25,8 +25,6 @@ public class GameHost
     /// </summary>
     public void Boot(string dataFolder)
     {
-        Screen.width = 1280;
-        Screen.height = 720;
         if (!string.IsNullOrEmpty(dataFolder))
         {
             PlayerPrefs.UseFolder(dataFolder);

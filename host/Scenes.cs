@@ -445,12 +445,9 @@ public static class Scenes
         rig.transform.eulerAngles = new Vector3(45f, 90f, 0f);
         PlayerCamera pc = rig.AddComponent<PlayerCamera>();
         pc.Ball = ball;
-        GameObject cameraGo = new GameObject("Camera");
-        cameraGo.transform.SetParent(rig.transform, false);
-        cameraGo.transform.localPosition = new Vector3(0f, 0f, -pc.IdleHeight);
-        pc.CameraObj = cameraGo.AddComponent<Camera>();
-        pc.PredictionArc = new GameObject("PredictionArc").AddComponent<LineRenderer>();
-        pc.PredictionArc.transform.SetParent(rig.transform, false);
+        pc.CameraObj = Child<Camera>("Camera", rig.transform);
+        pc.CameraObj.transform.localPosition = new Vector3(0f, 0f, -pc.IdleHeight);
+        pc.PredictionArc = Child<LineRenderer>("PredictionArc", rig.transform);
         pc.ImpactProjector = Projector("ImpactProjector", rig.transform);
         pc.TouchProjector = Projector("TouchProjector", rig.transform);
         pc.ArcLineShadowProjector = Projector("ArcLineShadowProjector", new GameObject("ArcLineShadow").transform);
@@ -472,9 +469,7 @@ public static class Scenes
 
     private static Projector Projector(string name, Transform parent)
     {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        Projector projector = go.AddComponent<Projector>();
+        Projector projector = Child<Projector>(name, parent);
         projector.material = new Material(Shader.Find("Projector/Light"));
         return projector;
     }

@@ -8,7 +8,6 @@ public class UM_TBM_Matchmaker
     /// The signed-in player, used for the local participant of matches.
     /// </summary>
     public string LocalPlayerId = "local";
-    public string LocalPlayerName = "You";
 
     public readonly List<UM_TBM_Match> Matches = new List<UM_TBM_Match>();
     public readonly List<UM_TBM_Invite> Invitations = new List<UM_TBM_Invite>();
@@ -70,8 +69,8 @@ public class UM_TBM_Matchmaker
     }
 
     /// <summary>
-    /// Creates a match holding the local player (who has the turn) and the invited player ids;
-    /// the other slots stay open until someone joins.
+    /// Creates a match holding the local player, who has the turn; the other slots stay open
+    /// until someone joins. playersToInvite is not used: the game invites no one.
     /// </summary>
     public void FindMatch(int minPlayers, int maxPlayers, string[] playersToInvite)
     {
@@ -79,16 +78,6 @@ public class UM_TBM_Matchmaker
         match.Id = Guid.NewGuid().ToString("N");
         UM_TBM_Participant local = NewLocalParticipant();
         match.Participants.Add(local);
-        if (playersToInvite != null)
-        {
-            foreach (string playerId in playersToInvite)
-            {
-                UM_TBM_Participant invited = new UM_TBM_Participant();
-                invited.Playerid = playerId;
-                invited.DisplayName = playerId;
-                match.Participants.Add(invited);
-            }
-        }
         match.CurrentParticipant = local;
         Matches.Add(match);
         if (MatchFoundEvent != null)
@@ -101,7 +90,7 @@ public class UM_TBM_Matchmaker
     {
         UM_TBM_Participant local = new UM_TBM_Participant();
         local.Playerid = LocalPlayerId;
-        local.DisplayName = LocalPlayerName;
+        local.DisplayName = "You";
         return local;
     }
 }

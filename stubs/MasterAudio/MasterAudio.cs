@@ -62,7 +62,7 @@ namespace DarkTonic.MasterAudio
             SoundGroupVariation variation;
             if (!_variations.TryGetValue(groupName, out variation))
             {
-                variation = new SoundGroupVariation(groupName, GroupBus);
+                variation = new SoundGroupVariation(GroupBus);
                 _variations.Add(groupName, variation);
             }
             variation.Play();

@@ -3,12 +3,10 @@ namespace DarkTonic.MasterAudio
 {
     public class SoundGroupVariation
     {
-        internal readonly string GroupName;
         internal readonly string BusName;
 
-        internal SoundGroupVariation(string groupName, string busName)
+        internal SoundGroupVariation(string busName)
         {
-            GroupName = groupName;
             BusName = busName;
         }
 

@@ -3,7 +3,7 @@ namespace UnityEngine.EventSystems
 {
     public class BaseEventData
     {
-        // No handler here reads the event system back, so it is not kept.
+        // The event system is not kept.
         public BaseEventData(EventSystem eventSystem)
         {
         }

@@ -14,28 +14,24 @@ namespace UnityEngine.EventSystems
             get { return SubmitHandler; }
         }
 
-        // As in Unity: every component of target (not its children) that implements T, and is an
-        // active and enabled Behaviour if it is one, gets the event; true when at least one did.
+        // As in Unity: on an active target, every component of it (not its children) that implements
+        // T, and is an enabled Behaviour if it is one, gets the event; true when at least one did.
         public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor)
             where T : IEventSystemHandler
         {
-            if (target == null)
+            if (target == null || !target.activeInHierarchy)
             {
                 return false;
             }
             List<T> handlers = new List<T>();
-            foreach (Component component in target.transform.GetComponentsInChildren<Component>())
+            foreach (T handler in target.GetComponents<T>())
             {
-                if (component.gameObject != target || !(component is T))
+                Behaviour behaviour = handler as Behaviour;
+                if (behaviour != null && !behaviour.enabled)
                 {
                     continue;
                 }
-                Behaviour behaviour = component as Behaviour;
-                if (behaviour != null && !(behaviour.enabled && behaviour.gameObject.activeInHierarchy))
-                {
-                    continue;
-                }
-                handlers.Add((T)(object)component);
+                handlers.Add(handler);
             }
             foreach (T handler in handlers)
             {

@@ -44,38 +44,32 @@ namespace UnityEngine.UI
 
         public virtual Selectable FindSelectableOnLeft()
         {
-            if (_navigation.mode == Navigation.Mode.Explicit)
-            {
-                return _navigation.selectOnLeft;
-            }
-            return (_navigation.mode & Navigation.Mode.Horizontal) != 0 ? FindSelectable(new Vector3(-1f, 0f, 0f)) : null;
+            return Neighbour(_navigation.selectOnLeft, Navigation.Mode.Horizontal, new Vector3(-1f, 0f, 0f));
         }
 
         public virtual Selectable FindSelectableOnRight()
         {
-            if (_navigation.mode == Navigation.Mode.Explicit)
-            {
-                return _navigation.selectOnRight;
-            }
-            return (_navigation.mode & Navigation.Mode.Horizontal) != 0 ? FindSelectable(new Vector3(1f, 0f, 0f)) : null;
+            return Neighbour(_navigation.selectOnRight, Navigation.Mode.Horizontal, new Vector3(1f, 0f, 0f));
         }
 
         public virtual Selectable FindSelectableOnUp()
         {
-            if (_navigation.mode == Navigation.Mode.Explicit)
-            {
-                return _navigation.selectOnUp;
-            }
-            return (_navigation.mode & Navigation.Mode.Vertical) != 0 ? FindSelectable(new Vector3(0f, 1f, 0f)) : null;
+            return Neighbour(_navigation.selectOnUp, Navigation.Mode.Vertical, new Vector3(0f, 1f, 0f));
         }
 
         public virtual Selectable FindSelectableOnDown()
         {
+            return Neighbour(_navigation.selectOnDown, Navigation.Mode.Vertical, new Vector3(0f, -1f, 0f));
+        }
+
+        // The explicit neighbour in Explicit mode; else the nearest in the direction if the mode allows that axis.
+        private Selectable Neighbour(Selectable explicitTarget, Navigation.Mode axis, Vector3 localDir)
+        {
             if (_navigation.mode == Navigation.Mode.Explicit)
             {
-                return _navigation.selectOnDown;
+                return explicitTarget;
             }
-            return (_navigation.mode & Navigation.Mode.Vertical) != 0 ? FindSelectable(new Vector3(0f, -1f, 0f)) : null;
+            return (_navigation.mode & axis) != 0 ? FindSelectable(localDir) : null;
         }
 
         // Unity's scoring: among the other active, enabled, interactable Selectables that lie in

@@ -34,8 +34,8 @@ namespace UnityEngine
         public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
         {
             hitInfo = new RaycastHit();
-            Vector3 dir = ray.direction.normalized;
-            if (!InWorld || dir.sqrMagnitude < 0.5f || !(maxDistance >= 0f))
+            Vector3 dir;
+            if (!InWorld || !Physics.CastDirection(ray.direction, maxDistance, out dir))
             {
                 return false;
             }

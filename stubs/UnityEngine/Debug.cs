@@ -5,9 +5,11 @@ namespace UnityEngine
 {
     public static class Debug
     {
+        static readonly bool Enabled = Environment.GetEnvironmentVariable("UNITY_LOG") != null;
+
         public static void Log(object message)
         {
-            if (Environment.GetEnvironmentVariable("UNITY_LOG") != null) Console.Error.WriteLine(message);
+            if (Enabled) Console.Error.WriteLine(message);
         }
     }
 }

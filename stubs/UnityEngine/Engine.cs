@@ -32,10 +32,15 @@ namespace UnityEngine
             return name != null && scenes.ContainsKey(name);
         }
 
+        static void RequireScene(string name)
+        {
+            if (!HasScene(name)) throw new ArgumentException("Scene '" + name + "' is not registered.");
+        }
+
         // Unloads the scene's objects (not kept ones), builds the named scene, raises sceneLoaded.
         public static void LoadScene(string name)
         {
-            if (!HasScene(name)) throw new ArgumentException("Scene '" + name + "' is not registered.");
+            RequireScene(name);
             foreach (GameObject go in objects.ToArray())
             {
                 if (!go.destroyed && !go.isAsset && !go.kept && go.transform.parent == null) DestroyGameObject(go);
@@ -57,7 +62,7 @@ namespace UnityEngine
 
         internal static void RequestLoad(string name)
         {
-            if (!HasScene(name)) throw new ArgumentException("Scene '" + name + "' is not registered.");
+            RequireScene(name);
             pendingLoad = name;
         }
 
@@ -142,7 +147,6 @@ namespace UnityEngine
         // live objects get OnDisable and OnDestroy.
         public static void Reset()
         {
-            pendingLoad = null;
             foreach (GameObject go in objects.ToArray())
             {
                 if (go.transform.parent == null) DestroyGameObject(go);
@@ -177,8 +181,9 @@ namespace UnityEngine
 
         internal static void Added(Component c)
         {
+            // Scripts of assets (prefabs) never run, so they are not in the frame's list.
             MonoBehaviour mb = c as MonoBehaviour;
-            if (mb == null) return;
+            if (mb == null || mb.gameObject.isAsset) return;
             behaviours.Add(mb);
             Activate(mb);
         }
@@ -188,6 +193,7 @@ namespace UnityEngine
         {
             foreach (GameObject go in made)
             {
+                if (go.isAsset) continue;
                 foreach (Component c in go.components)
                 {
                     MonoBehaviour mb = c as MonoBehaviour;
@@ -376,14 +382,15 @@ namespace UnityEngine
 
         // Reflection -------------------------------------------------------------------------------
 
-        static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
+        static readonly Dictionary<(Type, string), (MethodInfo, int)> messages = new Dictionary<(Type, string), (MethodInfo, int)>();
 
-        // The most-derived method of that name, whatever its accessibility.
-        static MethodInfo Message(Type type, string name)
+        // The most-derived method of that name, whatever its accessibility, and its parameter count.
+        static (MethodInfo, int) Message(Type type, string name)
         {
             (Type, string) key = (type, name);
-            MethodInfo found;
-            if (messages.TryGetValue(key, out found)) return found;
+            (MethodInfo, int) cached;
+            if (messages.TryGetValue(key, out cached)) return cached;
+            MethodInfo found = null;
             for (Type t = type; found == null && t != null && t != typeof(MonoBehaviour); t = t.BaseType)
             {
                 foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
@@ -395,14 +402,15 @@ namespace UnityEngine
                     }
                 }
             }
-            messages[key] = found;
-            return found;
+            cached = (found, found == null ? 0 : found.GetParameters().Length);
+            messages[key] = cached;
+            return cached;
         }
 
         static void Call(MonoBehaviour mb, string name)
         {
-            MethodInfo m = Message(mb.GetType(), name);
-            if (m != null && m.GetParameters().Length == 0) m.Invoke(mb, BindingFlags.DoNotWrapExceptions, null, null, null);
+            (MethodInfo m, int count) = Message(mb.GetType(), name);
+            if (m != null && count == 0) m.Invoke(mb, BindingFlags.DoNotWrapExceptions, null, null, null);
         }
 
         // Invokes the message on every enabled MonoBehaviour of go, passing arg to a one-parameter method.
@@ -412,9 +420,9 @@ namespace UnityEngine
             {
                 MonoBehaviour mb = c as MonoBehaviour;
                 if (mb == null || mb.destroyed || !mb.enabled) continue;
-                MethodInfo m = Message(mb.GetType(), message);
+                (MethodInfo m, int count) = Message(mb.GetType(), message);
                 if (m == null) continue;
-                object[] args = m.GetParameters().Length == 0 ? null : new object[] { arg };
+                object[] args = count == 0 ? null : new object[] { arg };
                 m.Invoke(mb, BindingFlags.DoNotWrapExceptions, null, args, null);
             }
         }

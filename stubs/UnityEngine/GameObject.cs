@@ -12,10 +12,6 @@ namespace UnityEngine
         [NonSerialized] internal bool kept;
         [NonSerialized] Transform _transform;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name) : this(typeof(Transform), name)
         {
         }

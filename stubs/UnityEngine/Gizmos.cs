@@ -3,7 +3,7 @@ namespace UnityEngine
 {
     public sealed class Gizmos
     {
-        private static Matrix4x4 _matrix = Identity();
+        private static Matrix4x4 _matrix = Matrix4x4.identity;
 
         public static Color color { get; set; } = Color.white;
 
@@ -19,13 +19,6 @@ namespace UnityEngine
 
         public static void DrawWireMesh(Mesh mesh)
         {
-        }
-
-        private static Matrix4x4 Identity()
-        {
-            Matrix4x4 m = new Matrix4x4();
-            m.SetTRS(Vector3.zero, Quaternion.identity, Vector3.one);
-            return m;
         }
     }
 }

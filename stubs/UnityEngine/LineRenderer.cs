@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.LineRenderer (Unity engine): holds the line's points, colours and widths.
+// Stand-in for UnityEngine.LineRenderer (Unity engine): holds the line's points and colours; widths are not kept.
 using System;
 
 namespace UnityEngine
@@ -10,10 +10,6 @@ namespace UnityEngine
         public Color startColor { get; set; }
 
         public Color endColor { get; set; }
-
-        public float startWidth { get; set; }
-
-        public float endWidth { get; set; }
 
         // Growing keeps the existing points; new ones are zero.
         public int positionCount
@@ -43,8 +39,6 @@ namespace UnityEngine
 
         public void SetWidth(float start, float end)
         {
-            startWidth = start;
-            endWidth = end;
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Material (Unity engine): a shader and its named property values, kept in dictionaries.
+// Stand-in for UnityEngine.Material (Unity engine): named property values, kept in dictionaries; the shader is not kept.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -10,18 +10,14 @@ namespace UnityEngine
 
         public Material(Shader shader)
         {
-            this.shader = shader;
         }
 
         public Material(Material source)
         {
-            shader = source.shader;
             name = source.name;
             _floats = new Dictionary<string, float>(source._floats);
             _colors = new Dictionary<string, Color>(source._colors);
         }
-
-        public Shader shader { get; private set; }
 
         public void SetFloat(string name, float value)
         {

@@ -13,36 +13,49 @@ namespace UnityEngine
         {
         }
 
+        // Goes up whenever an array is set, so colliders know when to rebuild.
+        internal int Version { get; private set; }
+
+        // The arrays themselves, for colliders; they must not be changed.
+        internal Vector3[] RawVertices
+        {
+            get { return _vertices; }
+        }
+
+        internal int[] RawTriangles
+        {
+            get { return _triangles; }
+        }
+
         public Vector3[] vertices
         {
             get { return (Vector3[])_vertices.Clone(); }
-            set { _vertices = Copy(value); }
+            set { _vertices = Copy(value); Version++; }
         }
 
         public Vector3[] normals
         {
             get { return (Vector3[])_normals.Clone(); }
-            set { _normals = Copy(value); }
         }
 
         public Vector4[] tangents
         {
             get { return (Vector4[])_tangents.Clone(); }
-            set { _tangents = Copy(value); }
+            set { _tangents = Copy(value); Version++; }
         }
 
         // A mesh without UVs gives an empty array, never null.
         public Vector2[] uv
         {
             get { return (Vector2[])_uv.Clone(); }
-            set { _uv = Copy(value); }
+            set { _uv = Copy(value); Version++; }
         }
 
         // Setting null clears the triangles (used before replacing the vertices).
         public int[] triangles
         {
             get { return (int[])_triangles.Clone(); }
-            set { _triangles = Copy(value); }
+            set { _triangles = Copy(value); Version++; }
         }
 
         // Each vertex normal is the normalized sum of the unit normals of the triangles that use it.
@@ -72,7 +85,7 @@ namespace UnityEngine
             _normals = sums;
         }
 
-        // No caller reads the bounds, so none are kept.
+        // Bounds are not kept.
         public void RecalculateBounds()
         {
         }

@@ -1,17 +1,19 @@
 // Stand-in for UnityEngine.MeshCollider (Unity engine): the triangles of a mesh, for queries and triggers.
+using System;
+
 namespace UnityEngine
 {
     public class MeshCollider : Collider
     {
         public Mesh sharedMesh { get; set; }
 
-        // Last world triangles and their world box, kept while the mesh data and the transform are unchanged.
-        Mesh _cacheMesh;
-        Vector3[] _cacheVerts;
-        int[] _cacheTris;
-        Matrix4x4 _cacheMatrix;
-        Vector3[] _world = new Vector3[0];
-        Vector3 _min, _max;
+        // Last world triangles and their world box, kept while the mesh data and the transform are
+        // unchanged; a copy made by Instantiate builds its own.
+        [NonSerialized] Mesh _cacheMesh;
+        [NonSerialized] int _cacheVersion;
+        [NonSerialized] Matrix4x4 _cacheMatrix;
+        [NonSerialized] Vector3[] _world = new Vector3[0];
+        [NonSerialized] Vector3 _min, _max;
 
         // World-space corners of every triangle, three entries per triangle.
         internal Vector3[] WorldTriangles()
@@ -23,16 +25,15 @@ namespace UnityEngine
                 _world = new Vector3[0];
                 return _world;
             }
-            Vector3[] verts = mesh.vertices ?? new Vector3[0];
-            int[] tris = mesh.triangles ?? new int[0];
             Matrix4x4 m = transform.localToWorldMatrix;
-            if (ReferenceEquals(mesh, _cacheMesh) && SameMatrix(m, _cacheMatrix) && Same(verts, _cacheVerts) && Same(tris, _cacheTris))
+            if (ReferenceEquals(mesh, _cacheMesh) && mesh.Version == _cacheVersion && SameMatrix(m, _cacheMatrix))
             {
                 return _world;
             }
+            Vector3[] verts = mesh.RawVertices;
+            int[] tris = mesh.RawTriangles;
             _cacheMesh = mesh;
-            _cacheVerts = verts;
-            _cacheTris = tris;
+            _cacheVersion = mesh.Version;
             _cacheMatrix = m;
 
             Vector3[] world = new Vector3[verts.Length];
@@ -104,27 +105,6 @@ namespace UnityEngine
                 }
             }
             return true;
-        }
-
-        static bool Same(Vector3[] a, Vector3[] b)
-        {
-            if (b == null || a.Length != b.Length)
-            {
-                return false;
-            }
-            for (int i = 0; i < a.Length; i++)
-            {
-                if (a[i].x != b[i].x || a[i].y != b[i].y || a[i].z != b[i].z)
-                {
-                    return false;
-                }
-            }
-            return true;
-        }
-
-        static bool Same(int[] a, int[] b)
-        {
-            return b != null && System.MemoryExtensions.SequenceEqual<int>(a, b);
         }
 
         internal override bool RayTest(Vector3 origin, Vector3 dir, float maxDistance, out RaycastHit hit)

@@ -11,7 +11,6 @@ namespace UnityEngine
         private bool _isPlaying;
         private float _startSize = 1f;
         private Color _startColor = Color.white;
-        private float _startSpeed = 5f;
 
         public bool isPlaying
         {
@@ -37,7 +36,7 @@ namespace UnityEngine
 
         public MainModule main
         {
-            get { return new MainModule(this); }
+            get { return new MainModule(); }
         }
 
         public void Play()
@@ -45,10 +44,12 @@ namespace UnityEngine
             _isPlaying = true;
         }
 
-        // A fresh list, so a copy made by Instantiate no longer shares particles with this one.
         public void Clear()
         {
-            _particles = new List<Particle>();
+            if (_particles != null)
+            {
+                _particles.Clear();
+            }
         }
 
         // Each emitted particle is appended, so indices stay stable until Clear or SetParticles.
@@ -123,20 +124,12 @@ namespace UnityEngine
             public float startSize { get; set; }
         }
 
-        // A view of the system's settings, as in Unity: a struct that reads and writes the system.
+        // The system's main settings; the start speed is Unity's default of 5.
         public struct MainModule
         {
-            private readonly ParticleSystem _system;
-
-            internal MainModule(ParticleSystem system)
-            {
-                _system = system;
-            }
-
             public MinMaxCurve startSpeed
             {
-                get { return new MinMaxCurve(_system._startSpeed); }
-                set { _system._startSpeed = value.constant; }
+                get { return new MinMaxCurve(5f); }
             }
         }
 
@@ -147,12 +140,7 @@ namespace UnityEngine
                 this.constant = constant;
             }
 
-            public float constant { get; set; }
-
-            public static implicit operator MinMaxCurve(float constant)
-            {
-                return new MinMaxCurve(constant);
-            }
+            public float constant { get; }
         }
     }
 }

@@ -6,12 +6,10 @@ namespace UnityEngine
 {
     public static class Physics
     {
-        static readonly Vector3 DefaultGravity = new Vector3(0f, -9.81f, 0f);
-
         // Ball sphere / trigger pairs that overlapped in the last step.
         static List<KeyValuePair<SphereCollider, Collider>> _pairs = new List<KeyValuePair<SphereCollider, Collider>>();
 
-        public static Vector3 gravity { get; set; } = DefaultGravity;
+        public static Vector3 gravity { get; } = new Vector3(0f, -9.81f, 0f);
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
@@ -22,8 +20,8 @@ namespace UnityEngine
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
             hitInfo = new RaycastHit();
-            Vector3 dir = direction.normalized;
-            if (dir.sqrMagnitude < 0.5f || !(maxDistance >= 0f))
+            Vector3 dir;
+            if (!CastDirection(direction, maxDistance, out dir))
             {
                 return false;
             }
@@ -42,12 +40,19 @@ namespace UnityEngine
             return found;
         }
 
+        // The normalized direction of a cast; false for a zero direction or a negative (or NaN) distance.
+        internal static bool CastDirection(Vector3 direction, float maxDistance, out Vector3 dir)
+        {
+            dir = direction.normalized;
+            return !(dir.sqrMagnitude < 0.5f) && maxDistance >= 0f;
+        }
+
         // One hit per collider touched by the sphere swept along the ray, in no particular order.
         public static RaycastHit[] SphereCastAll(Ray ray, float radius, float maxDistance, int layerMask)
         {
             List<RaycastHit> hits = new List<RaycastHit>();
-            Vector3 dir = ray.direction.normalized;
-            if (dir.sqrMagnitude < 0.5f || !(maxDistance >= 0f))
+            Vector3 dir;
+            if (!CastDirection(ray.direction, maxDistance, out dir))
             {
                 return hits.ToArray();
             }
@@ -63,8 +68,8 @@ namespace UnityEngine
             return hits.ToArray();
         }
 
-        // After each frame's LateUpdate: OnTriggerEnter / OnTriggerStay / OnTriggerExit between the
-        // spheres of rigidbodies and trigger colliders, sent to both objects.
+        // After each frame's LateUpdate: OnTriggerEnter / OnTriggerStay between the spheres of
+        // rigidbodies and trigger colliders, sent to both objects.
         internal static void Step()
         {
             List<SphereCollider> balls = new List<SphereCollider>();
@@ -111,20 +116,11 @@ namespace UnityEngine
             {
                 Send(pair, IndexOf(before, pair) >= 0 ? "OnTriggerStay" : "OnTriggerEnter");
             }
-            // Pairs whose collider was destroyed, disabled or deactivated are forgotten without a message.
-            foreach (KeyValuePair<SphereCollider, Collider> pair in before)
-            {
-                if (IndexOf(now, pair) < 0 && pair.Key != null && pair.Value != null && pair.Key.InWorld && pair.Value.InWorld)
-                {
-                    Send(pair, "OnTriggerExit");
-                }
-            }
         }
 
         internal static void Reset()
         {
             _pairs = new List<KeyValuePair<SphereCollider, Collider>>();
-            gravity = DefaultGravity;
         }
 
         static void Send(KeyValuePair<SphereCollider, Collider> pair, string message)

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.PlayerPrefs (Unity engine): string, int and float settings by key, in memory and in <folder>/prefs.txt when a folder is named.
+// Stand-in for UnityEngine.PlayerPrefs (Unity engine): string and int settings by key, in memory and in <folder>/prefs.txt when a folder is named.
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -23,7 +23,6 @@ namespace UnityEngine
                 if (parts.Length != 3) continue;
                 string key = Unescape(parts[0]), value = Unescape(parts[2]);
                 if (parts[1] == "int") values[key] = int.Parse(value, CultureInfo.InvariantCulture);
-                else if (parts[1] == "float") values[key] = float.Parse(value, CultureInfo.InvariantCulture);
                 else values[key] = value;
             }
         }
@@ -46,23 +45,12 @@ namespace UnityEngine
             return values.TryGetValue(key, out v) && v is int ? (int)v : defaultValue;
         }
 
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            object v;
-            return values.TryGetValue(key, out v) && v is float ? (float)v : defaultValue;
-        }
-
         public static void SetString(string key, string value)
         {
             Set(key, value ?? "");
         }
 
         public static void SetInt(string key, int value)
-        {
-            Set(key, value);
-        }
-
-        public static void SetFloat(string key, float value)
         {
             Set(key, value);
         }
@@ -78,9 +66,8 @@ namespace UnityEngine
             StringBuilder sb = new StringBuilder();
             foreach (KeyValuePair<string, object> pair in values)
             {
-                string type = pair.Value is int ? "int" : pair.Value is float ? "float" : "string";
-                string value = pair.Value is float ? ((float)pair.Value).ToString("R", CultureInfo.InvariantCulture)
-                    : System.Convert.ToString(pair.Value, CultureInfo.InvariantCulture);
+                string type = pair.Value is int ? "int" : "string";
+                string value = System.Convert.ToString(pair.Value, CultureInfo.InvariantCulture);
                 sb.Append(Escape(pair.Key)).Append('\t').Append(type).Append('\t').Append(Escape(value)).Append('\n');
             }
             Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(file)));

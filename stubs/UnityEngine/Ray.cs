@@ -15,13 +15,11 @@ namespace UnityEngine
         public Vector3 origin
         {
             get { return _origin; }
-            set { _origin = value; }
         }
 
         public Vector3 direction
         {
             get { return _direction; }
-            set { _direction = value.normalized; }
         }
     }
 }

@@ -13,9 +13,9 @@ namespace UnityEngine
             _collider = collider;
         }
 
-        public Vector3 point { get; set; }
-        public Vector3 normal { get; set; }
-        public float distance { get; set; }
+        public Vector3 point { get; }
+        public Vector3 normal { get; }
+        public float distance { get; }
         public Collider collider { get { return _collider; } }
         public Transform transform { get { return _collider != null ? _collider.transform : null; } }
     }

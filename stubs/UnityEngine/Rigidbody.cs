@@ -22,7 +22,7 @@ namespace UnityEngine
 
         public bool isKinematic { get; set; }
         public bool useGravity { get; set; } = true;
-        public float drag { get; set; }
+        public float drag { get; }
 
         public bool IsSleeping()
         {

@@ -4,11 +4,11 @@ namespace UnityEngine
     public class SphereCollider : Collider
     {
         public float radius { get; set; } = 0.5f;
-        public Vector3 center { get; set; }
 
+        // The sphere sits at the object's position.
         internal Vector3 WorldCenter
         {
-            get { return transform.TransformPoint(center); }
+            get { return transform.position; }
         }
 
         // The radius scaled by the largest axis of the world scale.

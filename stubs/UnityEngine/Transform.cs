@@ -144,11 +144,6 @@ namespace UnityEngine
             return _children[index];
         }
 
-        public void SetParent(Transform parent)
-        {
-            SetParent(parent, true);
-        }
-
         // worldPositionStays keeps the world pose; otherwise the local values are kept.
         public void SetParent(Transform parent, bool worldPositionStays)
         {
