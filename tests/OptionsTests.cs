@@ -209,6 +209,8 @@ public class OptionsTests
             hole.BestScore = 2;
         }
         data.Stats.NumShots = 7;
+        data.Courses[0].BestScore = 9;
+        data.Courses[0].Holes[3].SecretFound = true;
         PlayerData.Save();
 
         GameHost host = OpenOptions(folder);
@@ -225,6 +227,8 @@ public class OptionsTests
         Assert.Contains("StatName: Shots\nStatValue: 0\n", shown);
         Assert.DoesNotContain("StatValue: 7", shown);
         Assert.True(AnyCourseLocked());
+        Assert.Equal(0, GameScene.Instance.GameData.Courses[0].BestScore);
+        Assert.False(GameScene.Instance.GameData.Courses[0].Holes[3].SecretFound);
 
         World.ToCourseSelector(folder);
         Assert.Equal(0, GameScene.Instance.GameData.Stats.NumShots);

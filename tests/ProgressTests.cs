@@ -235,29 +235,4 @@ public class ProgressTests
         Assert.True(Data.Courses[0].Holes[3].SecretFound);
         Assert.Contains("scene: Course1Hole4", Play(host, 3));
     }
-
-    [Fact]
-    public void ResetDataClearsProgressAndStatsAfterItsConfirmation()
-    {
-        string folder = World.NewDataFolder();
-        GameHost host = World.ToHoleSelector(folder);
-        Play(host, 0);
-        Win(host, 1);
-        Data.Courses[0].BestScore = 9;
-        Data.Courses[0].Holes[3].SecretFound = true;
-        host.Run("press MapSelectorView.OnBack", "frames 120", "press MapSelectorView.OnToggleOptions", "frames 30",
-            "press MapSelectorView.OnShowInfo", "frames 30", "press MapSelectorView.OnShowStats", "frames 30");
-        string shown = host.Run("press MapSelectorView.ResetStats", "frames 30", "show");
-        Assert.Contains("Erase all your progress and stats?", shown);
-        Assert.Contains("StarsText: 5", shown);
-
-        shown = host.Run("press PopupUI.OnConfirm", "frames 30", "show");
-        Assert.Contains("StarsText: 0", shown);
-        Assert.Equal(0, Data.Stats.HolesWon);
-        Assert.Equal(new[] { 0, 0 }, new[] { Data.Courses[0].Holes[0].BestScore, Data.Courses[0].BestScore });
-        Assert.False(Data.Courses[0].Holes[3].SecretFound);
-        host = World.ToHoleSelector(folder);
-        Assert.DoesNotContain("Best:", host.Run("show"));
-        Assert.Equal(0, Data.Stats.NumShots);
-    }
 }

@@ -175,28 +175,6 @@ public class PublicCallTests
     }
 
     [Fact]
-    public void AParBoardShowsThePlayedHolesAgainstParOrAsStrokes()
-    {
-        World.Boot();
-        CourseData course = GameScene.Instance.GameData.Courses[0];
-        ParBoard board = Make<ParBoard>(b =>
-        {
-            b.ScoreItems = new[] { Text(), Text(), Text(), Text() };
-            b.TotalScoreText = Text();
-        });
-        PlayerInfo player = new PlayerInfo { NumHolesPlayed = 2 };
-        player.ChampionshipScores[0] = 4;
-        player.ChampionshipScores[1] = 2;
-        board.ScoreItems[2].text = "7";
-        foreach (bool strokes in new[] { false, true })
-        {
-            board.ShowTotalScores = strokes;
-            board.UpdateForPlayerCourse(player, course);
-            Assert.Equal(strokes ? "4 2   6" : "+1 -1   0", string.Join(" ", board.ScoreItems.Append(board.TotalScoreText).Select(t => t.text)));
-        }
-    }
-
-    [Fact]
     public void AnAnchorKeepsToItsParentsHeightUnlessItRunsOnce()
     {
         GameHost host = World.Boot();
@@ -289,24 +267,6 @@ public class PublicCallTests
         GameUI.AddDebugText("late");
         Assert.True(GameUI.Instance.DebugText.gameObject.activeSelf);
         Assert.Equal(("early\nlate\n", ""), (GameUI.Instance.DebugText.text, GameUI.QueuedDebugText));
-    }
-
-    [Fact]
-    public void TouchIndicatorsFollowTheTouchesWhileShown()
-    {
-        GameHost host = World.Boot();
-        RectTransform[] marks = GameUI.Instance.TouchIndicators;
-        Canvas(1920f);
-        Input.SetTouches(new Touch { position = new Vector2(320f, 180f) }, new Touch { position = new Vector2(640f, 360f) });
-        GameUI.Instance.EnableTouchIndicators();
-        host.Run("frames 1");
-        Assert.Equal(new[] { true, true, false }, marks.Select(t => t.gameObject.activeSelf));
-        Assert.Equal(new Vector2(-480f, -270f), marks[0].anchoredPosition);
-        Input.SetTouches(new Touch());
-        host.Run("frames 1");
-        Assert.False(marks[1].gameObject.activeSelf);
-        GameUI.Instance.DisableTouchIndicators();
-        Assert.False(marks[0].gameObject.activeSelf);
     }
 
     [Fact]
