@@ -32,6 +32,7 @@ public static class CloudSave {
 	private static bool SyncedDeviceCloudData = false;
 	private static bool SyncedDeviceData = false;
 	private static int _cachedStars = 0;
+	private static int _cloudStars = 0;
 
 	private static Dictionary<string, string> _save = new Dictionary<string, string>();
 	private static Dictionary<string, string> _cloudSyncBuffer = null;
@@ -77,6 +78,8 @@ public static class CloudSave {
 	{
 		if (result.IsSucceeded)
 		{
+			// The snapshot's "misc" entry, saved first, gives the stars its other entries are weighed by.
+			_cloudStars = 0;
 			byte[] dataReceived = result.Snapshot.bytes;
 			Dictionary<string, string> saveReceived = ByteArrayToDictionnary(dataReceived);
 			if (saveReceived != null)
@@ -165,10 +168,6 @@ public static class CloudSave {
 
 	public static void ReceiveCloudData(string dataKey, string dataString)
 	{
-		// Only the "misc" entry carries stars, so for every other key this stays 0 in the
-		// comparisons below.
-		int cloudStars = 0;
-
 		// restore encoded delims
 		dataString = dataString.Replace('@', '|');
 
@@ -182,7 +181,7 @@ public static class CloudSave {
 				switch(splitParts[0])
 				{
 					case "stars":
-						cloudStars = System.Convert.ToInt32(splitParts[1]);
+						_cloudStars = System.Convert.ToInt32(splitParts[1]);
 						break;
 				}
 			}
@@ -198,7 +197,7 @@ public static class CloudSave {
 			{
 				// Cloud data with fewer stars than the device is not applied until the player
 				// agrees to it.
-				if (cloudStars < _cachedStars)
+				if (_cloudStars < _cachedStars)
 				{
 					GameData.DismissedCloudSync = true;
 
@@ -236,11 +235,11 @@ public static class CloudSave {
 		// is synced with cloud
 		else
 		{
-			if (cloudStars >= _cachedStars)
+			if (_cloudStars >= _cachedStars)
 			{
 				// Only strictly more stars rewrites the pending upload. Equal stars apply the data
 				// without touching _save.
-				if (cloudStars > _cachedStars)
+				if (_cloudStars > _cachedStars)
 				{
 					if (_save.ContainsKey(dataKey))
 					{

@@ -37,6 +37,8 @@ public static class PlayerData
 	public static void Save()
 	{
 		GameData gameData = GameScene.Instance.GameData;
+		// The star count goes first: the cloud weighs the entries after it by it.
+		CloudSave.SubmitGameDataToCloud(MISC_KEY, "stars:" + gameData.GetNumStars());
 		for (int i = 0; i < gameData.Courses.Length; ++i)
 		{
 			CourseData course = gameData.Courses[i];
@@ -53,7 +55,6 @@ public static class PlayerData
 			Store(COURSE_KEY + i, ToXml(save));
 		}
 		Store(STATS_KEY, ToXml(gameData.Stats));
-		CloudSave.SubmitGameDataToCloud(MISC_KEY, "stars:" + gameData.GetNumStars());
 
 		PlayerPrefs.Save();
 		CloudSave.GPCommit();

@@ -134,8 +134,9 @@ public class ServicesTests
     public void ACloudSaveWithAtLeastTheDevicesStarsIsApplied()
     {
         NewServices();
-        PutCloud(3, "course_0", CourseSave(2), "stats", "<StatsData><HolesWon>7</HolesWon></StatsData>", "misc", "stars:3");
+        PutCloud(3, "misc", "stars:3", "course_0", CourseSave(2), "stats", "<StatsData><HolesWon>7</HolesWon></StatsData>");
         GameHost host = World.ToCourseSelector();
+        Course1.Holes[1].BestScore = 3;
         host.Run("press MapSelectorView.OnLeaderboardButton", "frames 10");
 
         Assert.Equal(2, Course1.Holes[0].BestScore);
@@ -149,7 +150,7 @@ public class ServicesTests
     public void FewerCloudStarsAskAfterSignInFromTheMenuAndYesAppliesThem()
     {
         NewServices();
-        PutCloud(1, "course_0", CourseSave(5), "misc", "stars:1");
+        PutCloud(1, "misc", "stars:1", "course_0", CourseSave(5));
         GameHost host = World.ToCourseSelector();
         Course1.Holes[0].BestScore = 2;
         host.Run("press MapSelectorView.OnLeaderboardButton", "frames 10");
@@ -166,7 +167,7 @@ public class ServicesTests
     public void SigningInBeforeTheSplashAsksOnceItIsUpAndNoStopsStaging()
     {
         NewServices();
-        PutCloud(1, "course_0", CourseSave(5), "misc", "stars:1");
+        PutCloud(1, "misc", "stars:1", "course_0", CourseSave(5));
         GameHost host = World.Boot();
         Course1.Holes[0].BestScore = 2;
         host.Run("frames 1");
