@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The placeholder assets a build would ship: the game data with two courses of three holes (the
-/// first with a secret fourth, the second locked behind stars), the surfaces, the tutorials, the achievements and the quality levels.
+/// The placeholder assets a build would ship: the game data with two courses of nine holes (the
+/// first with a secret tenth, the second locked behind stars), the surfaces, the tutorials, the achievements and the quality levels.
 /// </summary>
 public class Assets
 {
@@ -37,10 +37,11 @@ public class Assets
         // The first course ends with a secret hole, unlisted until found.
         CourseData first = Course(1, 0);
         a.SecretHole = ScriptableObject.CreateInstance<HoleData>();
-        a.SecretHole.name = a.SecretHole.Scene = "Course1Hole4";
+        a.SecretHole.name = a.SecretHole.Scene = "Course1Hole10";
         a.SecretHole.IsSecret = true;
         a.SecretHole.IsVisibleWhenHidden = false;
-        first.Holes = new HoleData[] { first.Holes[0], first.Holes[1], first.Holes[2], a.SecretHole };
+        Array.Resize(ref first.Holes, first.Holes.Length + 1);
+        first.Holes[first.Holes.Length - 1] = a.SecretHole;
         data.Courses = new CourseData[] { first, Course(2, 6), cheat };
 
         List<TutorialData> tutorials = new List<TutorialData>();
@@ -87,7 +88,7 @@ public class Assets
         course.IconSource = new Sprite();
         course.IconSource.name = course.name;
         course.CanPlayChampionship = true;
-        course.Holes = new HoleData[3];
+        course.Holes = new HoleData[9];
         for (int i = 0; i < course.Holes.Length; ++i)
         {
             HoleData hole = ScriptableObject.CreateInstance<HoleData>();

@@ -8,7 +8,8 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Unity's part: boots the game, then carries out one command a line (frames, taps, drags,
-/// button handlers, keys, pad buttons and sticks) and says what the screen shows.
+/// button handlers, keys, pad buttons and sticks, the signed-in player of the match server and
+/// invitations to them) and says what the screen shows.
 /// </summary>
 public class GameHost
 {
@@ -89,6 +90,12 @@ public class GameHost
                     int width = Int(args, 1);
                     Screen.height = Int(args, 2);
                     Screen.width = width;
+                    return string.Empty;
+                case "player":
+                    TBM.Matchmaker.LocalPlayerId = Word(args, 1);
+                    return string.Empty;
+                case "invite":
+                    TBM.Matchmaker.Invite(Word(args, 1));
                     return string.Empty;
                 case "show":
                     return Show();

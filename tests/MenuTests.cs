@@ -13,7 +13,7 @@ public class MenuTests
         GameHost host = ToCourseSelector(data =>
         {
             Played(data.Courses[0], 3);
-            data.Courses[0].BestScore = 10;
+            data.Courses[0].BestScore = 28;
             data.Courses[0].BestTime = 100;
             data.Courses[2].Holes[0].BestScore = 1;
         });
@@ -66,16 +66,16 @@ public class MenuTests
     {
         GameHost host = ToCourseSelector(data =>
         {
-            Played(data.Courses[0], 2, 3, 5);
-            data.Courses[0].BestScore = 9;
+            Played(data.Courses[0], 2, 3, 5, 5, 5, 5, 5, 5, 5);
+            data.Courses[0].BestScore = 27;
             data.Courses[0].BestTime = 75;
         });
         string shown = OpenCourse(host, 0);
-        Assert.Contains("ChampionshipParText: 9\n", shown);
-        Assert.Contains("CourseInfoNumHolesText: 3\n", shown);
-        // The course's secret fourth hole counts among the possible stars.
-        Assert.Contains("FreePlayStarsText: 6/12\n", shown);
-        Assert.Contains("ChampionshipScoreText: Best score: 9\n", shown);
+        Assert.Contains("ChampionshipParText: 27\n", shown);
+        Assert.Contains("CourseInfoNumHolesText: 9\n", shown);
+        // The course's secret tenth hole counts among the possible stars.
+        Assert.Contains("FreePlayStarsText: 12/30\n", shown);
+        Assert.Contains("ChampionshipScoreText: Best score: 27\n", shown);
         Assert.Contains("ChampionshipStarsText: 2/3\n", shown);
         Assert.Contains("BestTimeText: Best time: 1:15\n", shown);
         Assert.Contains("TargetTimeGoldText: 1:00\n", shown);
@@ -96,7 +96,7 @@ public class MenuTests
     {
         GameHost host = ToCourseSelector(data => Played(data.Courses[0], 3, 3, 3));
         Assert.False(Card("Course2").LockedGroup.activeSelf);
-        Assert.Contains("FreePlayStarsText: 0/9\n", OpenCourse(host, 1));
+        Assert.Contains("FreePlayStarsText: 0/27\n", OpenCourse(host, 1));
     }
 
     [Fact]
@@ -127,7 +127,7 @@ public class MenuTests
         GameHost host = ToCourseSelector(data =>
         {
             Played(data.Courses[0], 3, 3);
-            data.Courses[0].Holes[2].IsSecret = true;
+            Array.ForEach(data.Courses[0].Holes, h => h.IsSecret = h.BestScore == 0);
         });
         string shown = OpenCourse(host, 0);
         Assert.Contains("ChampionshipParText: 6\n", shown);
@@ -168,7 +168,7 @@ public class MenuTests
             holes[1].IsSecret = true;
             holes[2].Name = null;
             found = Hole("LOC_HOLE_NAME_1", true);
-            data.Courses[0].Holes = holes.Concat(new HoleData[] { found, Hole("LOC_HOLE_NAME_2", false) }).ToArray();
+            data.Courses[0].Holes = holes.Take(3).Concat(new HoleData[] { found, Hole("LOC_HOLE_NAME_2", false) }).ToArray();
         });
         string shown = host.Run("show");
         Assert.Contains("NameText: ???\n", shown);

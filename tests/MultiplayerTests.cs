@@ -93,6 +93,12 @@ public class MultiplayerTests : IDisposable
         return Object.FindObjectsOfType<MPGameButton>();
     }
 
+    // Each listed match: the other player, then its hole or result.
+    private static string[] Listed()
+    {
+        return Buttons().Select(b => b.PlayerLabel.text + "|" + b.HolesLabel.text).ToArray();
+    }
+
     private static (string, bool, int) Hole()
     {
         return (Engine.ActiveSceneName, GameScene.WatchingReplay, GameScene.CurrentPlayerIdx);
@@ -118,10 +124,14 @@ public class MultiplayerTests : IDisposable
 
         Putt(host, 1);
         Putt(host, 3);
-        Putt(host, 1);
-        Assert.Equal(new[] { 2, 1, 1, 0 }, GameScene.Players[0].ChampionshipScores.Take(4));
-        Assert.Equal(new[] { 1, 3, 0 }, GameScene.Players[1].ChampionshipScores.Take(3));
-        Assert.Equal((4, 4), (GameScene.Players[0].TotalScore, GameScene.Players[1].TotalScore));
+        // The other seven holes in one each, up to the second player's ninth.
+        for (int i = 0; i < 13; ++i)
+        {
+            Putt(host, 1);
+        }
+        Assert.Equal(new[] { 2, 1, 1, 1, 1, 1, 1, 1, 1 }, GameScene.Players[0].ChampionshipScores.Take(9));
+        Assert.Equal(new[] { 1, 3, 1, 1, 1, 1, 1, 1, 0 }, GameScene.Players[1].ChampionshipScores.Take(9));
+        Assert.Equal((10, 10), (GameScene.Players[0].TotalScore, GameScene.Players[1].TotalScore));
         Assert.Empty(Events("mp_finish"));
         Putt(host, 2);
         Assert.Equal("CourseSelector", Engine.ActiveSceneName);
@@ -136,7 +146,10 @@ public class MultiplayerTests : IDisposable
         Put("ann", new[] { 3, 4 }, new[] { 2 }).Participants[0].Outcome = UM_TBM_Outcome.Quit;
         Put("ann", new[] { 3, 2 }, new[] { 2 });
         Put("ann", Enumerable.Repeat(3, 9).ToArray(), Enumerable.Repeat(4, 9).ToArray()).Status = UM_TBM_MatchStatus.COMPLETE;
-        TBM.Matchmaker.Invitations.Add(new UM_TBM_Invite { Id = "i", Inviter = Player("zed"), CreationTimestamp = DateTime.UtcNow.AddHours(-50) });
+        TBM.Matchmaker.Invitations.Add(new UM_TBM_Invite { Id = "i", Inviter = Player("zed"), CreationTimestamp = DateTime.UtcNow.AddHours(-50), InvitedPlayerId = "me" });
+        // Another player's match and invitation are not listed.
+        TBM.Matchmaker.Matches.Add(new UM_TBM_Match { Id = "x", Participants = { Player("ann"), Player("zed") } });
+        TBM.Matchmaker.Invitations.Add(new UM_TBM_Invite { Id = "y", Inviter = Player("ann"), InvitedPlayerId = "zed" });
         host.Run(OpenMP, "frames 30");
         Assert.Empty(Buttons());
 
@@ -154,8 +167,8 @@ public class MultiplayerTests : IDisposable
         GameHost host = ToCourseSelector();
         byte[] annPlayedOne = Put("me", new int[0], new[] { 2 }).Data;
         TBM.Matchmaker.Matches.Clear();
-        TBM.Matchmaker.Invitations.Add(new UM_TBM_Invite { Id = "i1", Inviter = Player("ann"), Data = annPlayedOne, CreationTimestamp = DateTime.UtcNow });
-        TBM.Matchmaker.Invitations.Add(new UM_TBM_Invite { Id = "i2", Inviter = Player("bob"), CreationTimestamp = DateTime.UtcNow });
+        TBM.Matchmaker.Invitations.Add(new UM_TBM_Invite { Id = "i1", Inviter = Player("ann"), Data = annPlayedOne, CreationTimestamp = DateTime.UtcNow, InvitedPlayerId = "me" });
+        TBM.Matchmaker.Invitations.Add(new UM_TBM_Invite { Id = "i2", Inviter = Player("bob"), CreationTimestamp = DateTime.UtcNow, InvitedPlayerId = "me" });
         SocialConfig.Connect(false);
         host.Run(OpenMP, "frames 30", Pick + " 1");
         Assert.Contains("Text: Bob has invited you to a match. Accept?", host.Run("show"));
@@ -246,21 +259,72 @@ public class MultiplayerTests : IDisposable
         Assert.Equal(2, sent.PlayerData[1].Turns[1].Shots.Count);
     }
 
+    // The signed-in player opens their match, watches the other's last hole where there is one
+    // (marked *), then plays their next hole.
+    private static string PlayOn(GameHost host, string player, int strokes)
+    {
+        host.Run("player " + player, OpenMP, "frames 30", Pick, "press MapSelectorView.OnPlayMatch", "frames 30");
+        string turn = player + (GameScene.WatchingReplay ? "*" : "");
+        for (int i = 0; i < 20 && GameScene.WatchingReplay; ++i)
+        {
+            host.Run("frames 30");
+        }
+        host.Run("frames 60");
+        Putt(host, strokes);
+        return turn;
+    }
+
     [Fact]
-    public void ANewMatchLetsMeChooseTheCourseThenWaitsForAnOpponent()
+    public void TwoPlayersOnTheServerPlayAnInvitedMatchInTurnsToItsEnd()
     {
         GameHost host = ToCourseSelector();
+        host.Run("player local", "invite ann", "press MapSelectorView.OnToggleOptions", "frames 30", "press MapSelectorView.OnMiscButtonPressed");
+        host.Run(OpenMP, "frames 30", Pick, "press PopupUI.OnConfirm", "frames 30");
+        host.Run(PlayFirstCourse);
+        Putt(host, 3);
+        UM_TBM_Match match = TBM.Matchmaker.Matches.Single();
+        host.Run("player ann", OpenMP, "frames 30");
+        Assert.Equal(new[] { "local|Hole 1" }, Listed());
+        host.Run(OpenMP, "frames 30");
+
+        // Each catches up on the other's hole, then plays the next one, and the turn passes.
+        List<string> turns = new List<string>();
+        while (match.Status == UM_TBM_MatchStatus.ACTIVE && turns.Count < 20)
+        {
+            string player = match.CurrentParticipant.Playerid;
+            turns.Add(PlayOn(host, player, player == "ann" ? 2 : 3));
+        }
+        Assert.Equal("ann* ann local* local ann* ann local* local ann* ann local* local ann* ann local* local ann*", string.Join(" ", turns));
+        host.Run(OpenMP, "frames 30");
+        Assert.Equal(new[] { "local|You win!" }, Listed());
+        host.Run("player local", "press MapSelectorView.RefreshMatches");
+        Assert.Equal(new[] { "ann|You lost" }, Listed());
+    }
+
+    [Fact]
+    public void ANewMatchLetsMeChooseTheCourseThenWaitsForAnOpponentWhoseQuickMatchJoinsIt()
+    {
+        GameHost host = ToCourseSelector();
+        GameScene.Instance.GameData.HasUnlockedAllByCheat = true;
         SocialConfig.Connect(false);
         host.Run(OpenMP, "frames 30", "press MapSelectorView.OnOnlinePlayPressed", "frames 30");
         Assert.Contains("MPGameTypeText: Online", host.Run("show"));
-        host.Run(PlayFirstCourse);
-        Assert.Equal(("Course1Hole1", true), (Engine.ActiveSceneName, GameScene.InOnlineGame));
-        Assert.Equal(new[] { "mp_start:course:Course1", "mp_start:online" }, Events("mp_"));
-        Putt(host, 1);
+        host.Run("press DotMenuButton.OnButtonPressed 1", "frames 30", "tap 640 360", "frames 30", "press MapSelectorView.OnChampionship", "frames 120");
+        Assert.Equal(("Course2Hole1", true), (Engine.ActiveSceneName, GameScene.InOnlineGame));
+        Assert.Equal(new[] { "mp_start:course:Course2", "mp_start:online" }, Events("mp_"));
+        // A firmer putt on the wet green.
+        Object.FindObjectOfType<GolfBall>().Launch(new Vector3(11f, 0f, 0f), 0.5f, true, false, false);
+        host.Run("frames 160");
         UM_TBM_Match match = TBM.Matchmaker.Matches.Single();
         Assert.Null(match.CurrentParticipant);
         MatchData sent = MatchData.Load(match);
-        Assert.Equal((0, 1), (sent.Course, sent.PlayerData[0].Turns[0].Score));
+        Assert.Equal((1, 1), (sent.Course, sent.PlayerData[0].Turns[0].Score));
+
+        // Ann's quick match joins mine, with the turn, and shows her my first hole.
+        host.Run("player ann", OpenMP, "frames 30", "press MapSelectorView.OnOnlinePlayPressed", "frames 30");
+        Assert.Equal(new[] { "me", "ann" }, match.Participants.Select(p => p.DisplayName));
+        Assert.Equal(("Course2Hole1", true, 0), Hole());
+        Assert.Single(TBM.Matchmaker.Matches);
     }
 
     [Fact]
@@ -273,15 +337,21 @@ public class MultiplayerTests : IDisposable
         host.Run(OpenMP, "frames 30", Pick, "press MapSelectorView.OnQuitMatch");
         Assert.Contains("Text: Quit this match?", host.Run("show"));
         host.Run("press PopupUI.OnCancel", "frames 30");
-        Assert.Equal(2, TBM.Matchmaker.Matches.Count);
+        Assert.Equal(2, Buttons().Length);
         host.Run("press MapSelectorView.OnQuitMatch", "press PopupUI.OnConfirm", "frames 30");
         Assert.Equal((UM_TBM_Outcome.Quit, "ann"), (mine.Participants[1].Outcome, mine.CurrentParticipant.Playerid));
         Assert.Single(Buttons());
 
         host.Run(Pick, "press MapSelectorView.OnQuitMatch", "press PopupUI.OnConfirm", "frames 30");
         Assert.Equal(UM_TBM_Outcome.Quit, hers.Participants[1].Outcome);
-        Assert.Empty(TBM.Matchmaker.Matches);
         Assert.Empty(Buttons());
+
+        // Ann still has both, and quits one of them too.
+        host.Run("player ann", "press MapSelectorView.RefreshMatches");
+        Assert.Equal(new[] { "Me|Your opponent quit", "Me|Your opponent quit" }, Listed());
+        host.Run(Pick, "press MapSelectorView.OnQuitMatch", "press PopupUI.OnConfirm", "frames 30");
+        Assert.Equal(UM_TBM_Outcome.Quit, mine.Participants[0].Outcome);
+        Assert.Single(Buttons());
     }
 
     [Fact]

@@ -101,8 +101,8 @@ public class ProgressTests
         hole.BestScore = 1;
         hole.GivesStars = false;
         Assert.Equal(0, hole.GetNumStars());
-        // Championship: the total par of the holes that are not secret (9, the secret fourth left out).
-        int[] courseStars = new[] { 8, 9, 11, 12 }.Select(s => { course.BestScore = s; return course.GetNumChampionshipStars(); }).ToArray();
+        // Championship: the total par of the holes that are not secret (27, the secret tenth left out).
+        int[] courseStars = new[] { 26, 27, 29, 30 }.Select(s => { course.BestScore = s; return course.GetNumChampionshipStars(); }).ToArray();
         Assert.Equal(new[] { 3, 2, 1, 0 }, courseStars);
         int[] timedStars = new[] { 0, 60, 61, 90, 120, 121 }.Select(t => { course.BestTime = t; return course.GetNumTimedModeStars(); }).ToArray();
         Assert.Equal(new[] { 0, 3, 2, 2, 1, 0 }, timedStars);
@@ -157,19 +157,23 @@ public class ProgressTests
         Assert.Contains("scene: Course1Hole2", Win(host, 3));
         // The secret hole's entrance is closed outside free play.
         Assert.Single(Object.FindObjectsOfType<GolfHole>());
-        Assert.Contains("scene: Course1Hole3", Win(host, 3));
+        for (int hole = 3; hole <= 9; ++hole)
+        {
+            Assert.Contains("scene: Course1Hole" + hole + "\n", Win(host, 3));
+        }
         Assert.Contains("scene: CourseSelector", Win(host, 4));
         CourseData course = Data.Courses[0];
-        Assert.Equal(10, course.BestScore);
+        Assert.Equal(28, course.BestScore);
         Assert.Equal(1, course.GetNumChampionshipStars());
-        Assert.Equal(new float?[] { 10, 0, 1, 1, 1 }, new[] { Sent("champ_win:score"), Sent("champ_win:win"), Sent("champ_win:first"), Sent("champ_win:beatScore"), Sent("champ_win:starsGained") });
+        Assert.Equal(new float?[] { 28, 0, 1, 1, 1 }, new[] { Sent("champ_win:score"), Sent("champ_win:win"), Sent("champ_win:first"), Sent("champ_win:beatScore"), Sent("champ_win:starsGained") });
         Assert.Equal(0, course.BestTime);
 
         StartMode(host, "OnChampionship");
-        Win(host, 4);
-        Win(host, 4);
-        Win(host, 4);
-        Assert.Equal(10, course.BestScore);
+        for (int hole = 1; hole <= 9; ++hole)
+        {
+            Win(host, 4);
+        }
+        Assert.Equal(28, course.BestScore);
         Assert.Equal(new float?[] { 0, 0 }, new[] { Sent("champ_win:first"), Sent("champ_win:beatScore") });
     }
 
@@ -182,21 +186,23 @@ public class ProgressTests
         GameScene.OnCompletedCourse += () => completed = true;
 
         StartMode(host, "OnTimedMode");
-        Win(host, 3);
-        Win(host, 3);
+        for (int hole = 1; hole <= 8; ++hole)
+        {
+            Win(host, 3);
+        }
         Assert.False(completed);
         host.Run("frames 300");
         Assert.Contains("scene: CourseSelector", Win(host, 3));
         CourseData course = Data.Courses[0];
-        // The three holes' time, with 10 s spent on the last one.
+        // The nine holes' time, with 10 s spent on the last one.
         float time = Sent("timed_win:time").Value;
-        Assert.InRange(time, 10f, 20f);
+        Assert.InRange(time, 20f, 30f);
         Assert.Equal(Mathf.CeilToInt(time), course.BestTime);
         Assert.Equal(3, course.GetNumTimedModeStars());
         Assert.Equal(0, course.BestScore);
         Assert.True(completed);
         Assert.Equal(100f, UM_GameServiceManager.Instance.GetAchievementProgress("BeatBronzeTime"));
-        Assert.Equal(new float?[] { 9, 1, 3 }, new[] { Sent("timed_win:score"), Sent("timed_win:beatTime"), Sent("timed_win:starsGained") });
+        Assert.Equal(new float?[] { 27, 1, 3 }, new[] { Sent("timed_win:score"), Sent("timed_win:beatTime"), Sent("timed_win:starsGained") });
     }
 
     [Fact]
@@ -223,16 +229,16 @@ public class ProgressTests
     {
         string folder = World.NewDataFolder();
         GameHost host = World.ToHoleSelector(folder);
-        Assert.DoesNotContain("Hole 4", host.Run("show"));
+        Assert.DoesNotContain("Hole 10", host.Run("show"));
         Play(host, 1);
         GolfHole entrance = Object.FindObjectsOfType<GolfHole>().Single(h => h.SecretHole != null);
-        Assert.Same(Data.Courses[0].Holes[3], entrance.SecretHole);
+        Assert.Same(Data.Courses[0].Holes[9], entrance.SecretHole);
         string shown = Win(host, 2, entrance);
-        Assert.Contains("NameText: Hole 4\nParText: Par 3\n", shown);
+        Assert.Contains("NameText: Hole 10\nParText: Par 3\n", shown);
         Assert.Contains("NameText: Water Crossing\nScoreText: Best: 2\n", shown);
 
         host = World.ToHoleSelector(folder);
-        Assert.True(Data.Courses[0].Holes[3].SecretFound);
-        Assert.Contains("scene: Course1Hole4", Play(host, 3));
+        Assert.True(Data.Courses[0].Holes[9].SecretFound);
+        Assert.Contains("scene: Course1Hole10", Play(host, 9));
     }
 }

@@ -8,6 +8,11 @@ public class UM_TBM_Invite
     public DateTime CreationTimestamp { get; set; }
 
     /// <summary>
+    /// The player the invitation is sent to.
+    /// </summary>
+    public string InvitedPlayerId { get; set; }
+
+    /// <summary>
     /// Match data the inviter sent with the invitation (null when none).
     /// </summary>
     public byte[] Data { get; set; }

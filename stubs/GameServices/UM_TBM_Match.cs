@@ -8,6 +8,9 @@ public class UM_TBM_Match
     public UM_TBM_MatchStatus Status { get; set; }
     public List<UM_TBM_Participant> Participants { get; } = new List<UM_TBM_Participant>();
 
+    // Players who took the match off their list; the server keeps it for the others.
+    internal readonly List<string> RemovedBy = new List<string>();
+
     /// <summary>
     /// The participant whose turn it is; null while the turn waits for an open slot to be filled.
     /// </summary>
@@ -83,7 +86,7 @@ public class UM_TBM_Match
 
     public void Remove()
     {
-        TBM.Matchmaker.Matches.Remove(this);
+        RemovedBy.Add(TBM.Matchmaker.LocalPlayerId);
     }
 
     // Participants that already have an outcome (one who quit) keep it.

@@ -1,4 +1,4 @@
-// Stand-in for the turn-based matchmaker (game services plugin): the server's matches and invitations held in lists that a test or the host fills.
+// Stand-in for the turn-based matchmaker (game services plugin): the server's matches and invitations held in lists, shared by every player who signs in to it.
 using System;
 using System.Collections.Generic;
 
@@ -17,10 +17,15 @@ public class UM_TBM_Matchmaker
     public event Action<UM_TBM_MatchResult> MatchUpdatedEvent;
     public event Action<UM_TBM_MatchResult> MatchFoundEvent;
 
+    /// <summary>
+    /// Gives the matches that the signed-in player takes part in and has not removed, and the
+    /// invitations sent to them.
+    /// </summary>
     public void LoadMatchesInfo()
     {
         UM_TBM_MatchesLoadResult result = new UM_TBM_MatchesLoadResult(true,
-            new List<UM_TBM_Match>(Matches), new List<UM_TBM_Invite>(Invitations));
+            Matches.FindAll(m => m.LocalParticipant != null && !m.RemovedBy.Contains(LocalPlayerId)),
+            Invitations.FindAll(i => i.InvitedPlayerId == LocalPlayerId));
         if (MatchesListLoadedEvent != null)
         {
             MatchesListLoadedEvent(result);
@@ -51,7 +56,7 @@ public class UM_TBM_Matchmaker
             {
                 match.Participants.Add(invite.Inviter);
             }
-            UM_TBM_Participant local = NewLocalParticipant();
+            UM_TBM_Participant local = NewParticipant(LocalPlayerId);
             match.Participants.Add(local);
             match.CurrentParticipant = local;
             match.Data = invite.Data;
@@ -69,28 +74,49 @@ public class UM_TBM_Matchmaker
     }
 
     /// <summary>
-    /// Creates a match holding the local player, who has the turn; the other slots stay open
-    /// until someone joins. playersToInvite is not used: the game invites no one.
+    /// An invitation from the player inviterId, with no match data, for the signed-in player.
+    /// </summary>
+    public void Invite(string inviterId)
+    {
+        UM_TBM_Invite invite = new UM_TBM_Invite();
+        invite.Id = Guid.NewGuid().ToString("N");
+        invite.Inviter = NewParticipant(inviterId);
+        invite.CreationTimestamp = DateTime.UtcNow;
+        invite.InvitedPlayerId = LocalPlayerId;
+        Invitations.Add(invite);
+    }
+
+    /// <summary>
+    /// Puts the local player, with the turn, into another player's match that waits for an
+    /// opponent (no one has the turn and no one in it quit); else creates a match holding
+    /// the local player, who has the turn, with the other slots open until someone joins.
+    /// playersToInvite is not used: the game invites no one.
     /// </summary>
     public void FindMatch(int minPlayers, int maxPlayers, string[] playersToInvite)
     {
-        UM_TBM_Match match = new UM_TBM_Match();
-        match.Id = Guid.NewGuid().ToString("N");
-        UM_TBM_Participant local = NewLocalParticipant();
+        UM_TBM_Match match = Matches.Find(m => m.Status == UM_TBM_MatchStatus.ACTIVE && m.CurrentParticipant == null &&
+            m.Participants.Count < maxPlayers && m.LocalParticipant == null && m.Participants.TrueForAll(p => p.Outcome == UM_TBM_Outcome.None));
+        if (match == null)
+        {
+            match = new UM_TBM_Match();
+            match.Id = Guid.NewGuid().ToString("N");
+            Matches.Add(match);
+        }
+        UM_TBM_Participant local = NewParticipant(LocalPlayerId);
         match.Participants.Add(local);
         match.CurrentParticipant = local;
-        Matches.Add(match);
         if (MatchFoundEvent != null)
         {
             MatchFoundEvent(new UM_TBM_MatchResult(true, match));
         }
     }
 
-    private UM_TBM_Participant NewLocalParticipant()
+    // A player's display name is their id.
+    private static UM_TBM_Participant NewParticipant(string playerId)
     {
-        UM_TBM_Participant local = new UM_TBM_Participant();
-        local.Playerid = LocalPlayerId;
-        local.DisplayName = "You";
-        return local;
+        UM_TBM_Participant participant = new UM_TBM_Participant();
+        participant.Playerid = playerId;
+        participant.DisplayName = playerId;
+        return participant;
     }
 }
