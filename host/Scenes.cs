@@ -77,7 +77,10 @@ public static class Scenes
             ui.InGameUIPrefab = inGame;
             MapSelectorView map = Blank.Make<MapSelectorView>("MapSelectorView", null);
             // Panel contents go inside their panels; the info panel opens on its button.
-            Blank.Move(map, map.CourseCanvasGroup, "Championship", "TimedMode", "TargetTime", "FreePlay", "CourseInfo", "BestTime", "CancelCourseInfo");
+            Blank.Move(map, map.ChampionshipGroup.transform, "ChampionshipScore", "ChampionshipStars");
+            Blank.Move(map, map.TargetTimeGroup.transform, "TargetTimeBronze", "TargetTimeSilver", "TargetTimeGold", "TimedModeStars");
+            Blank.Move(map, map.TargetTimeCourseInfoGroup.transform, "BestTime");
+            Blank.Move(map, map.CourseCanvasGroup, "Championship", "TimedMode", "TargetTime", "FreePlay", "CourseInfo", "CancelCourseInfo");
             Blank.Move(map, map.CourseLockedPrompt, "CourseLockedText");
             // The course panel's content sits in its landscape or its portrait place.
             View.OrientationItem panelContent = new View.OrientationItem();
@@ -114,6 +117,9 @@ public static class Scenes
             ui.MapSelectorUIPrefab = map;
         });
         Blank.Fill(ui);
+        // A tutorial's text fades with its canvas.
+        Blank.Move(ui.TutorialUI, ui.TutorialUI.Canvas, "Text");
+        Blank.Move(ui.SecondaryTutorialUI, ui.SecondaryTutorialUI.Canvas, "Text");
         ui.Popup.gameObject.SetActive(false);
         ui.LoadingIcon.gameObject.SetActive(false);
         ui.DebugText.gameObject.SetActive(false);

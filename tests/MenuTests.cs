@@ -89,6 +89,9 @@ public class MenuTests
         Assert.False(Map.CourseCanvasGroup.gameObject.activeSelf);
         host.Run("tap 640 360", "frames 30");
         Assert.True(Map.CourseCanvasGroup.gameObject.activeSelf);
+        host.Run("press MapSelectorView.OnCancelMapUI", "frames 30");
+        // The next course's modes are locked: none of their texts stay from this one.
+        Assert.DoesNotMatch("Best|/3|TargetTime", OpenCourse(host, 1));
     }
 
     [Fact]

@@ -36,7 +36,8 @@ public class TutorialTests
         host.Run(LookUpAndDown[0], "frames 5");
         float alpha = GameUI.Instance.TutorialUI.Canvas.alpha;
         Assert.True(alpha > 0f && alpha < 1f, "the look tutorial fades out, alpha " + alpha);
-        shown = host.Run("frames 40", "show");
+        Assert.DoesNotContain(LookVert, host.Run("frames 10", "show"));
+        shown = host.Run("frames 30", "show");
         Assert.DoesNotContain(LookVert, shown);
         Assert.Contains(LookHoriz, shown);
         Assert.Contains(LookFlag, host.Run(LookAround[0], LookAround[1], "show"));
@@ -58,7 +59,8 @@ public class TutorialTests
         host.Run("drag 640 360 640 290 10");
         Assert.True(GameUI.Instance.SecondaryTutorialUI.gameObject.activeSelf);
         Assert.Equal(CancelShot, GameUI.Instance.SecondaryTutorialUI.Text.text);
-        host.Run("frames 60");
+        Assert.DoesNotContain(CancelShot, host.Run("frames 20", "show"));
+        host.Run("frames 40");
         Assert.False(GameUI.Instance.SecondaryTutorialUI.gameObject.activeSelf);
         Assert.True(GameData.PassedCancelTutorial);
         Assert.False(GameData.ShownRiskyTutorial);
