@@ -186,7 +186,8 @@ public class GameHost
             }
         }
         PlayerCamera rig = UnityEngine.Object.FindObjectOfType<PlayerCamera>();
-        if (rig != null && rig.Ball != null)
+        // The ball shows once its Start has run: whether it rests needs the Rigidbody it takes there.
+        if (rig != null && rig.Ball != null && rig.Ball.RigidBody != null)
         {
             Vector3 p = rig.CameraObj.WorldToScreenPoint(rig.Ball.transform.position);
             sb.Append(string.Format(CultureInfo.InvariantCulture, "ball: {0:0},{1:0} on screen\n", p.x, p.y));

@@ -156,7 +156,12 @@ public class MenuTests
     public void TappingTheFocusedHoleLoadsIt()
     {
         GameHost host = ToHoleSelector(data => { });
-        host.Run("press DotMenuButton.OnButtonPressed 1", "frames 30", "tap 640 360", "frames 120");
+        host.Run("press DotMenuButton.OnButtonPressed 1", "frames 30", "tap 640 360");
+        // The screen shows on every frame, the hole's first ones too.
+        for (int i = 0; i < 120; ++i)
+        {
+            host.Run("frames 1", "show");
+        }
         Assert.Equal("Course1Hole2", Engine.ActiveSceneName);
     }
 
