@@ -256,7 +256,6 @@ public class OptionsTests
         MapSelectorView map = Map;
         GameUI ui = GameUI.Instance;
         RectTransform indicator = ui.TouchIndicators[0];
-        ui.Canvas.GetComponent<RectTransform>().sizeDelta = new Vector2(1920f, 1080f);
         host.Run("press MapSelectorView.OnShowInfo", "press MapSelectorView.OnShowTouches");
         Assert.True(ui.ShowingTouches);
         Assert.False(map.ShowTouchesButton.gameObject.activeSelf);
@@ -265,8 +264,8 @@ public class OptionsTests
         Input.SetTouches(new Touch { position = new Vector2(320f, 180f) });
         host.Run("frames 1");
         Assert.True(indicator.gameObject.activeSelf);
-        Assert.Equal(-480f, indicator.anchoredPosition.x);
-        Assert.Equal(-270f, indicator.anchoredPosition.y);
+        Assert.Equal(-320f, indicator.anchoredPosition.x);
+        Assert.Equal(-180f, indicator.anchoredPosition.y);
         Input.SetTouches();
         host.Run("frames 1");
         Assert.False(indicator.gameObject.activeSelf);

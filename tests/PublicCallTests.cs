@@ -24,13 +24,6 @@ public class PublicCallTests
         return new GameObject("Text", typeof(RectTransform)).AddComponent<Text>();
     }
 
-    private static RectTransform Canvas(float width)
-    {
-        RectTransform canvas = GameUI.Instance.Canvas.GetComponent<RectTransform>();
-        canvas.sizeDelta = new Vector2(width, 1080f);
-        return canvas;
-    }
-
     [Fact]
     public void TimersLeaveOutPausesAndTheClocksCapLongFramesAndFollowTimeScale()
     {
@@ -142,7 +135,7 @@ public class PublicCallTests
     {
         GameHost host = World.ToCourseSelector();
         PopupUI popup = GameUI.Instance.Popup;
-        Canvas(1000f);
+        host.Run("screen 1000 720");
         popup.transform.parent.localScale = Vector3.one * 2f;
         string ran = string.Empty;
         GameUI.Instance.ShowPopupUI("First?", "LOC_ButtonOK", "LOC_ButtonCancel", () => ran += "first");
@@ -198,7 +191,8 @@ public class PublicCallTests
         GridLayoutGroup grid = Make<GridLayoutGroup>(g => ((RectTransform)g.transform).sizeDelta = new Vector2(300f, 50f));
         grid.gameObject.AddComponent<GridWidthStretcher>();
         // The canvas's own scale is left out; the panel's halves the room.
-        RectTransform canvas = Canvas(1920f);
+        host.Run("screen 1920 1080");
+        RectTransform canvas = GameUI.Instance.Canvas.GetComponent<RectTransform>();
         canvas.localScale = Vector3.one * 4f;
         Transform panel = Text().transform;
         panel.SetParent(canvas, false);

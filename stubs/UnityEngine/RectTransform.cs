@@ -12,7 +12,8 @@ namespace UnityEngine
         Vector2 _pivot = new Vector2(0.5f, 0.5f);
 
         public Vector2 anchoredPosition { get { return _anchoredPosition; } set { _anchoredPosition = value; } }
-        public Vector2 sizeDelta { get { return _sizeDelta; } set { _sizeDelta = value; } }
+        // A root canvas (screen space) takes the screen's size.
+        public Vector2 sizeDelta { get { return parent == null && GetComponent<Canvas>() != null ? new Vector2(Screen.width, Screen.height) : _sizeDelta; } set { _sizeDelta = value; } }
         public Vector2 pivot { get { return _pivot; } set { _pivot = value; } }
 
         // In the object's own space, with the pivot at the origin.
@@ -20,7 +21,7 @@ namespace UnityEngine
         {
             get
             {
-                Vector2 size = _sizeDelta;
+                Vector2 size = sizeDelta;
                 RectTransform p = parent as RectTransform;
                 if (p != null)
                 {
