@@ -58,8 +58,8 @@ public static class SocialConfig
 
 	private static void HandlePlayerConnected()
 	{
-		CloudSave.Login();
 		RaiseConnectionStatus();
+		CloudSave.Login();
 	}
 
 	private static void HandlePlayerDisconnected()

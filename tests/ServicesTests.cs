@@ -225,9 +225,10 @@ public class ServicesTests
     {
         NewServices();
         GooglePlaySavedGamesManager.Instance.PutSnapshot(SaveName, Bytes(new Dictionary<string, int> { { "course_0", 1 } }), 9);
-        World.Boot().Run("frames 1");
+        World.ToCourseSelector();
         Assert.Throws<SerializationException>(() => SocialConfig.Connect(false));
         Assert.False(GameData.TetheredToCloud);
+        Assert.True(GameUI.Instance.MapSelectorUI.PlayOnlineButton.interactable);
     }
 
     [Fact]
