@@ -149,7 +149,8 @@ public static class CloudSave {
 	
 	public static void GPCommit()
 	{
-		if (!SocialConfig.IsConnected())
+		// While a sync is dismissed or pending, the cloud's snapshot is left as it is.
+		if (!SocialConfig.IsConnected() || GameData.DismissedCloudSync)
 		{
 			return;
 		}

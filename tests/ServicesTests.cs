@@ -180,7 +180,7 @@ public class ServicesTests
         Assert.True(GameData.DismissedCloudSync);
         Func<GP_Snapshot> saved = WatchSaves();
         PlayerData.Save();
-        Assert.Empty(Read(saved()));
+        Assert.Null(saved());
     }
 
     [Fact]
