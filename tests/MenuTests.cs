@@ -89,6 +89,9 @@ public class MenuTests
         Assert.False(Map.CourseCanvasGroup.gameObject.activeSelf);
         host.Run("tap 640 360", "frames 30");
         Assert.True(Map.CourseCanvasGroup.gameObject.activeSelf);
+        host.Run("press MapSelectorView.OnCancelMapUI", "frames 30");
+        // The next course's modes are locked: none of their texts stay from this one.
+        Assert.DoesNotMatch("Best|/3|TargetTime", OpenCourse(host, 1));
     }
 
     [Fact]
@@ -153,7 +156,12 @@ public class MenuTests
     public void TappingTheFocusedHoleLoadsIt()
     {
         GameHost host = ToHoleSelector(data => { });
-        host.Run("press DotMenuButton.OnButtonPressed 1", "frames 30", "tap 640 360", "frames 120");
+        host.Run("press DotMenuButton.OnButtonPressed 1", "frames 30", "tap 640 360");
+        // The screen shows on every frame, the hole's first ones too.
+        for (int i = 0; i < 120; ++i)
+        {
+            host.Run("frames 1", "show");
+        }
         Assert.Equal("Course1Hole2", Engine.ActiveSceneName);
     }
 
