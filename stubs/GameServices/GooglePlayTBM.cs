@@ -1,4 +1,4 @@
-// Stand-in for GooglePlayTBM (game services plugin): the opponent picker creates a new match with open slots, as the matchmaker's FindMatch does.
+// Stand-in for GooglePlayTBM (game services plugin): the opponent picker, left to pick automatically, finds a match as the matchmaker's FindMatch does.
 using SA.Common.Pattern;
 
 public class GooglePlayTBM : Singleton<GooglePlayTBM>

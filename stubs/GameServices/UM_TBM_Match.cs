@@ -1,4 +1,4 @@
-// Stand-in for UM_TBM_Match (game services plugin): a turn-based match held by the matchmaker; taking a turn, winning, losing and quitting change it.
+// Stand-in for UM_TBM_Match (game services plugin): a turn-based match held by the matchmaker; taking a turn, winning, losing and quitting change it, removing takes it off the player's list.
 using System.Collections.Generic;
 
 public class UM_TBM_Match
