@@ -194,7 +194,7 @@ public class MenuTests
     [Fact]
     public void ChampionshipStartsTheFirstHoleWithACleanCard()
     {
-        GameHost host = ToCourseSelector(data => Played(data.Courses[0], 3, 3, 3));
+        GameHost host = ToCourseSelector(data => Played(data.Courses[0], Enumerable.Repeat(3, 9).ToArray()));
         OpenCourse(host, 0);
         GameScene.Players[1].TotalScore = 7;
         host.Run("press MapSelectorView.OnChampionship", "frames 120");
@@ -207,7 +207,7 @@ public class MenuTests
     [Fact]
     public void TimedModeStartsTheFirstHoleWithACleanCard()
     {
-        GameHost host = ToCourseSelector(data => Played(data.Courses[0], 3, 3, 3));
+        GameHost host = ToCourseSelector(data => Played(data.Courses[0], Enumerable.Repeat(3, 9).ToArray()));
         OpenCourse(host, 0);
         GameScene.Players[1].TotalCourseTime = 7f;
         host.Run("press MapSelectorView.OnTimedMode", "frames 120");
