@@ -73,9 +73,12 @@ public static class Scenes
             {
                 inGame.PlayerBoards[i] = inGame.PlayerBoards[i] ?? Blank.Make<ParBoard>("PlayerBoards" + i, inGame.transform);
                 inGame.PlayerBoards[i].PlayerNameText.gameObject.AddComponent<Shadow>();
+                NineHoles(inGame.PlayerBoards[i]);
             }
             ui.InGameUIPrefab = inGame;
             MapSelectorView map = Blank.Make<MapSelectorView>("MapSelectorView", null);
+            NineHoles(map.YourMPGameParBoard);
+            NineHoles(map.TheirMPGameParBoard);
             // Panel contents go inside their panels; the info panel opens on its button.
             Blank.Move(map, map.ChampionshipGroup.transform, "ChampionshipScore", "ChampionshipStars");
             Blank.Move(map, map.TargetTimeGroup.transform, "TargetTimeBronze", "TargetTimeSilver", "TargetTimeGold", "TimedModeStars");
@@ -128,6 +131,17 @@ public static class Scenes
         foreach (RectTransform indicator in ui.TouchIndicators)
         {
             indicator.gameObject.SetActive(false);
+        }
+    }
+
+    // A score card holds a cell for each of a round's nine holes.
+    private static void NineHoles(ParBoard board)
+    {
+        int made = board.ScoreItems.Length;
+        Array.Resize(ref board.ScoreItems, 9);
+        for (int i = made; i < board.ScoreItems.Length; ++i)
+        {
+            board.ScoreItems[i] = Blank.Make<Text>("ScoreItems" + i, board.transform);
         }
     }
 

@@ -252,8 +252,8 @@ public class MatchData
             md.Participant = match.Participants[i];
             md.Player = GameScene.Players[i];
             
-            // With one participant the else branch never runs, so the opponent index stays 0 and
-            // equals the local index.
+            // With one participant the else branch never runs, so the opponent index stays 0, the
+            // local index, until someone joins.
             if(match.LocalParticipant.Playerid == md.Participant.Playerid)
                 _localPlayerIdx = i;
             else
@@ -360,9 +360,10 @@ public class MatchData
                 if( !_waitForOpponent && PlayerData[1] != null)
                     PlayerData[1].Turns[i].Shots.Clear();
             }
-            // Opponent shots are always cleared, so the data sent carries only the local side's
-            // recent shots.
-            PlayerData[_opponentPlayerIdx].Turns[i].Shots.Clear();
+            // Opponent shots are cleared, so the data sent carries only the local side's recent
+            // shots. While the match waits for an opponent the only player is the local one.
+            if(!_waitForOpponent)
+                PlayerData[_opponentPlayerIdx].Turns[i].Shots.Clear();
         }
         // Hole counters and the time are updated before serializing, so the bytes sent include
         // them.

@@ -132,6 +132,8 @@ public class MultiplayerTests : IDisposable
         Assert.Equal(new[] { 2, 1, 1, 1, 1, 1, 1, 1, 1 }, GameScene.Players[0].ChampionshipScores.Take(9));
         Assert.Equal(new[] { 1, 3, 1, 1, 1, 1, 1, 1, 0 }, GameScene.Players[1].ChampionshipScores.Take(9));
         Assert.Equal((10, 10), (GameScene.Players[0].TotalScore, GameScene.Players[1].TotalScore));
+        ParBoard card = Object.FindObjectOfType<InGameView>().PlayerBoards[0];
+        Assert.Equal("-1 -2 -2 -2 -2 -2 -2 -2 -2 -17", string.Join(" ", card.ScoreItems.Select(t => t.text)) + " " + card.TotalScoreText.text);
         Assert.Empty(Events("mp_finish"));
         Putt(host, 2);
         Assert.Equal("CourseSelector", Engine.ActiveSceneName);
@@ -194,7 +196,7 @@ public class MultiplayerTests : IDisposable
         host.Run(OpenMP, "frames 30", Pick);
         MapSelectorView map = Object.FindObjectOfType<MapSelectorView>();
         Assert.Contains("MPMatchNameText: Green Valley", host.Run("show"));
-        Assert.Equal(new[] { "You 3 - - 3", "Ann 2 4 - 6" }, new[] { map.YourMPGameParBoard, map.TheirMPGameParBoard }.Select(b =>
+        Assert.Equal(new[] { "You 3 - - - - - - - - 3", "Ann 2 4 - - - - - - - 6" }, new[] { map.YourMPGameParBoard, map.TheirMPGameParBoard }.Select(b =>
             b.PlayerNameText.text + " " + string.Join(" ", b.ScoreItems.Select(t => t.text == "" ? "-" : t.text)) + " " + b.TotalScoreText.text));
         Assert.Equal((true, false), (map.PlayMatchButton.gameObject.activeSelf, map.WaitForMatchButton.gameObject.activeSelf));
 
@@ -318,7 +320,7 @@ public class MultiplayerTests : IDisposable
         UM_TBM_Match match = TBM.Matchmaker.Matches.Single();
         Assert.Null(match.CurrentParticipant);
         MatchData sent = MatchData.Load(match);
-        Assert.Equal((1, 1), (sent.Course, sent.PlayerData[0].Turns[0].Score));
+        Assert.Equal((1, 1, 1), (sent.Course, sent.PlayerData[0].Turns[0].Score, sent.PlayerData[0].Turns[0].Shots.Count));
 
         // Ann's quick match joins mine, with the turn, and shows her my first hole.
         host.Run("player ann", OpenMP, "frames 30", "press MapSelectorView.OnOnlinePlayPressed", "frames 30");
