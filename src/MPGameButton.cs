@@ -175,7 +175,7 @@ public class MPGameButton : MonoBehaviour
 	{
 		if (Match != null && Match.IsInvitation)
 		{
-			GameUI.Instance.ShowPopupUI(string.Format(Localization.Get("LOC_MultiplayerAcceptInvite"),Match.Invitation.Inviter.DisplayName), "LOC_ButtonYes", "LOC_ButtonNo", AcceptInvite, DeclineInvite);
+			GameUI.Instance.ShowPopupUI(string.Format(Localization.Get("LOC_MultiplayerAcceptInvite"),Match.Invitation.Inviter != null ? Match.Invitation.Inviter.DisplayName : "Invitation"), "LOC_ButtonYes", "LOC_ButtonNo", AcceptInvite, DeclineInvite);
 		}
 		else
 		{

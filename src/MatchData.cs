@@ -259,6 +259,8 @@ public class MatchData
             else
                 _opponentPlayerIdx = i;
         }
+        // A lone participant means the match waits for someone to join.
+        _waitForOpponent = NumPlayers == 1;
         
         _currentHole = 1;
         _opponentsCurrentHole = 1;
