@@ -30,9 +30,9 @@ public class AndroidRotationHelper
 	{
 		using (AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
 		{
-			AndroidJavaObject currentActivity = jc.GetStatic<AndroidJavaObject>("currentActivity");
-			AndroidJavaClass systemSettingsClass = new AndroidJavaClass("android.provider.Settings$System");
-			AndroidJavaObject contentResolver = currentActivity.Call<AndroidJavaObject>("getContentResolver");
+			using AndroidJavaObject currentActivity = jc.GetStatic<AndroidJavaObject>("currentActivity");
+			using AndroidJavaClass systemSettingsClass = new AndroidJavaClass("android.provider.Settings$System");
+			using AndroidJavaObject contentResolver = currentActivity.Call<AndroidJavaObject>("getContentResolver");
 			// Reads the Android system setting "accelerometer_rotation"; 1 means auto-rotate is
 			// on.
 			int rotationOn = systemSettingsClass.CallStatic<Int32>("getInt", contentResolver, "accelerometer_rotation");

@@ -33,14 +33,16 @@ public class CourseUI3D : MonoBehaviour
 
     public void InitCourse(SceneSelection selector)
     {
-        // Only the first call binds the selector and subscribes; later calls just refresh text and
-        // lock state.
+        // Only the first call binds the selector, stores the lock group's authored height and
+        // subscribes; later calls just refresh text and lock state.
         if(Selector == null)
         {
             Selector = selector;
             Pos = selector.transform.position;
 
             _course = selector.Course;
+            // Stores the authored height so Update can offset from it each frame without drifting.
+            _lockedY = LockedGroup.transform.localPosition.y;
 
             // Removing before adding keeps a single handler registered.
             Localization.onLocalize -= OnLanguageChanged;
@@ -50,12 +52,12 @@ public class CourseUI3D : MonoBehaviour
         // A course with no holes is a placeholder: fixed text, and the lock is never shown.
         if(_course.Holes.Length == 0)
         {
-            _locationLoc = "LOC_NewCourse";
-            _nameLoc = "LOC_ComingSoon";
-            NameText.text = Localization.Get(_locationLoc);
+            _locationLoc = "LOC_ComingSoon";
+            _nameLoc = "LOC_NewCourse";
+            NameText.text = Localization.Get(_nameLoc);
             LockedGroup.gameObject.SetActive(false);
             StarsNeededText.gameObject.SetActive(false);
-            LocationText.text = Localization.Get(_nameLoc);
+            LocationText.text = Localization.Get(_locationLoc);
         }
         else
         {
@@ -65,8 +67,6 @@ public class CourseUI3D : MonoBehaviour
             RefreshLockedStatus();
 
             CachedFontSize = NameText.resizeTextMaxSize;
-            // Stores the authored height so Update can offset from it each frame without drifting.
-            _lockedY = LockedGroup.transform.localPosition.y;
 
             OnLanguageChanged();
         }

@@ -70,8 +70,8 @@ public class HoleUI3D : MonoBehaviour
 
 		for (int i = 0; i < Stars.Length; ++i)
 		{
-			// The first starCnt images show as complete.
-			Stars[i].sprite = (starCnt > i) ? CompleteStarSource : IncompleteStarSource;
+			// The first starCnt images show as complete, on a hole that gives stars.
+			Stars[i].sprite = (hole.GivesStars && starCnt > i) ? CompleteStarSource : IncompleteStarSource;
 		}
 
 		if ((hole.IsSecret && !hole.SecretFound) || !hole.Exists)

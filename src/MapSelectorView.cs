@@ -717,12 +717,16 @@ public class MapSelectorView : View
 			ChampionshipGroup.SetActive(isChampionshipUnlocked);
 			ChampionshipLockedText.gameObject.SetActive(!isChampionshipUnlocked);
 			ChampionshipModeText.color = unlocked ? Color.black : TimedModeLockedText.color;
+			ChampionshipModeText.gameObject.SetActive(true);
 			ChampionshipButton.gameObject.SetActive(isChampionshipUnlocked);
 			ChampionshipDisabled.SetActive(!isChampionshipUnlocked);
 			if (isChampionshipUnlocked)
 			{
 				ChampionshipScoreText.text = string.Format(Localization.Get("LOC_BestScore"), selector.Course.BestScore);
                 ChampionshipStarsText.text = string.Format("{0}/3", selector.Course.GetNumChampionshipStars());
+                Navigation freePlayNav = FreePlayButton.navigation;
+                freePlayNav.selectOnDown = ChampionshipButton;
+                FreePlayButton.navigation = freePlayNav;
 			}
             else
             {
@@ -939,8 +943,8 @@ public class MapSelectorView : View
             SetAllowExitToHome(true);
 
             GameUI.PlayButtonSound();
+            StarHolder.SetActive(true);
         }
-        StarHolder.SetActive(true);
     }
 
     public void OnShowStats()
@@ -975,7 +979,7 @@ public class MapSelectorView : View
                 avgScoreSign = "+";
             CreateStat("LOC_Stats_AverageScore", string.Format("{0}{1}",avgScoreSign, avgScore));
             System.TimeSpan time = System.TimeSpan.FromSeconds((double) stats.TimePlayed);
-            CreateStat("LOC_Stats_TimePlayed", string.Format(Localization.Get("LOC_Stats_TimeFormat"), time.Hours, time.Minutes, time.Seconds));
+            CreateStat("LOC_Stats_TimePlayed", string.Format(Localization.Get("LOC_Stats_TimeFormat"), (int)time.TotalHours, time.Minutes, time.Seconds));
         }
     }
 

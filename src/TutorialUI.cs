@@ -27,6 +27,10 @@ public class TutorialUI : MonoBehaviour {
 
     Vector3 boxPos = _boxPos;
 
+    // A fade still running from the previous tutorial is ended, so it neither hides this one nor
+    // calls back.
+    StopAllCoroutines();
+    _isFadingOut = false;
     gameObject.SetActive(true);
 
     Text.text = Localization.Get(InputHelper.IsUsingGamepad && !string.IsNullOrEmpty(data.ControllerText)
@@ -36,7 +40,7 @@ public class TutorialUI : MonoBehaviour {
 
     // Abs is used because sizeDelta.y may be negative. The box sits half its height times the
     // scale from its authored origin.
-    boxPos.y = Mathf.Abs(Box.sizeDelta.y) * 0.5f * _storedYPosScale;
+    boxPos.y += Mathf.Abs(Box.sizeDelta.y) * 0.5f * _storedYPosScale;
 
     Text.alignment = data.LeftAlign ? TextAnchor.UpperLeft : TextAnchor.UpperCenter;
     _data = data;
@@ -56,7 +60,7 @@ public class TutorialUI : MonoBehaviour {
     Vector3 boxPos = _boxPos;
     bool isLandscape = Screen.width > Screen.height;
 
-    boxPos.y = Mathf.Abs(Box.sizeDelta.y) * 0.5f * _storedYPosScale;
+    boxPos.y += Mathf.Abs(Box.sizeDelta.y) * 0.5f * _storedYPosScale;
     if (!isLandscape) {
       const float PortraitAspect = 10.0f / 7.0f;
       float totalHeight = Mathf.Abs(Box.sizeDelta.y) + BG.sizeDelta.y;

@@ -267,7 +267,7 @@ namespace UnityEngine
 
         static void Deactivate(MonoBehaviour mb)
         {
-            mb.StopCoroutines();
+            mb.StopAllCoroutines();
             if (!mb.onEnabled) return;
             mb.onEnabled = false;
             Call(mb, "OnDisable");
@@ -368,7 +368,7 @@ namespace UnityEngine
                 {
                     c.destroyed = true;
                     MonoBehaviour mb = c as MonoBehaviour;
-                    if (mb != null) mb.StopCoroutines();
+                    if (mb != null) mb.StopAllCoroutines();
                 }
             }
             go.transform.Link(null);

@@ -25,7 +25,7 @@ namespace UnityEngine
             return co;
         }
 
-        internal void StopCoroutines()
+        public void StopAllCoroutines()
         {
             foreach (Coroutine co in coroutines) co.done = true;
             coroutines.Clear();
