@@ -537,7 +537,7 @@ public class GolfBall : MonoBehaviour
 				_rigid.velocity = MathHelper.Vector3Deflect(vel, treeToBall);
 				_rigid.velocity = _rigid.velocity.normalized * mag;
 
-                MasterAudio.PlaySound(BounceSound, MathHelper.InverseLerp(10f, 0f, _rigid.velocity.magnitude));
+                MasterAudio.PlaySound(BounceSound, MathHelper.InverseLerp(0f, 10f, _rigid.velocity.magnitude));
                 return true;
 			}
 
@@ -965,9 +965,9 @@ public class GolfBall : MonoBehaviour
             var block = hits[i].collider.GetComponentInParent<TerrainBlock>();
             if (block != null)
             {
-                if (terrain == null && _currentBlock != null)
+                if (terrain == null)
                 {
-                    terrain = _currentBlock.GetComponentInParent<Terrain>();
+                    terrain = block.GetComponentInParent<Terrain>();
                 }
                 
                 if (terrain != null)
@@ -1372,7 +1372,8 @@ public class GolfBall : MonoBehaviour
 
     public void OverrideCurrentBlock(TerrainBlock block)
     {
-        _currentBlock = block;
+        // Also the launch block, which MovePosition puts the ball back on.
+        _lastBlock = _currentBlock = block;
     }
 
     public void SetReplayShotData(MatchData.ShotData shotData)

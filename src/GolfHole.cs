@@ -60,6 +60,7 @@ public class GolfHole : MonoBehaviour
 		if (GameScene.CurrentHole == null) return;
 		if (string.IsNullOrEmpty(WindyFlagSound)) return;
 		if (FindObjectOfType<WindObject>() == null) return;
+		if (_loopSound != null && _loopSound.IsPlaying) return;
 		
 		PlaySoundResult result = MasterAudio.PlaySound3DAtTransform(WindyFlagSound, transform);
 		_loopSound = result.ActingVariation;

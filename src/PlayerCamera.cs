@@ -401,6 +401,7 @@ public class PlayerCamera : GameObjectExt
 	{
 		if (_inCameraSpline || TimeHelper.Paused)
 		{
+			_wasPaused = TimeHelper.Paused;
 			return;
 		}
 
@@ -1160,13 +1161,14 @@ public class PlayerCamera : GameObjectExt
                         float time = 0;
                         // On release, power is taken from the oldest sample under 0.3 s old. This
                         // ignores the change the lifting finger makes as it leaves the screen.
-                        while (time < 0.3f && _aimRatios.Count > 0)
+                        while (_aimRatios.Count > 0)
                         {
                             AimRatio r = _aimRatios.Dequeue();
                             time = Time.time - r.Time;
                             if (time < 0.3f)
                             {
                                 power = r.Ratio;
+                                break;
                             }
                         }
                         
@@ -1199,7 +1201,7 @@ public class PlayerCamera : GameObjectExt
 							GameUI.Instance.SecondaryTutorialUI.CompleteTutorial(null);
 						}
 
-                        _lastRiskyShotWasPerfect = false;
+                        _lastRiskyShotWasPerfect = canRiskyShot && riskyShakiness < .1f;
 
                         if (!canRiskyShot)
 						{

@@ -42,7 +42,7 @@ public class SecretObjectController : MonoBehaviour
 			string data = PlayerPrefs.GetString( SecretKey );
 			// Character i maps to id i; characters past Count are ignored, and any character other
 			// than '1' counts as not found.
-			for( int i=0; i<data.Length; ++i )
+			for( int i=0; i<data.Length && i<_foundObjects.Count; ++i )
 			{
 				if( data[i] == ('1') )
 				{

@@ -69,10 +69,9 @@ public class SecretObjectSpawner : MonoBehaviour
 					else
 					{
 						Gizmos.color = new Color( 0f, 1f, 1f );
-						// Changes only a copy of the Gizmos matrix, so the cube is drawn
-						// unrotated.
-						Gizmos.matrix.SetTRS( Vector3.one, transform.rotation, Vector3.one );
-						Gizmos.DrawCube( transform.position, transform.localScale );
+						// Placed and turned by the gizmo matrix, sized by the spawner's scale.
+						Gizmos.matrix = Matrix4x4.TRS( transform.position, transform.rotation, Vector3.one );
+						Gizmos.DrawCube( Vector3.zero, transform.localScale );
 					}
 					break;
 				}

@@ -113,6 +113,7 @@ public class TerrainRegion : MonoBehaviour {
 			Vector3 p = Points[currentIndex];
 			p = transform.TransformPoint(p);
 
+			Gizmos.matrix = Matrix4x4.identity;
 			Gizmos.color = Color.black;
 			Gizmos.DrawCube(p + new Vector3(0, 1, 0), new Vector3(0.2f, 2, 0.2f));
 		}

@@ -43,10 +43,10 @@ public class Timer {
 	
 	public void Pause() {
 		if (_running) {
-			_running = false;
 			// Elapsed time is banked here, and Resume restarts from the current clock so the
 			// paused span is not counted.
 			_previousElapsed = Elapsed;
+			_running = false;
 		}
 	}
 
@@ -65,8 +65,8 @@ public class Timer {
         get { return _time != null ? _time.CurrentTime : 0f; }
     }
 	public float Elapsed { 
-		// Keeps advancing after Stop, since stopping only clears the running flag.
-		get { return CurrentTime - _startTime + _previousElapsed; } 
+		// Holds still while paused or stopped, at the time banked by the last Pause.
+		get { return _running ? CurrentTime - _startTime + _previousElapsed : _previousElapsed; } 
 	}
 	public bool Running { 
 		get { return _running; } 

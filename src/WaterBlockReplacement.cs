@@ -29,6 +29,13 @@ public class WaterBlockReplacement : MonoBehaviour
 		UpdateShader();
 	}
 
+	void OnDestroy()
+	{
+		Destroy(_meshMat);
+		Destroy(_fringeMat);
+		Destroy(_edgeMat);
+	}
+
 	void UpdateShader()
 	{
 		// Keywords are set globally, so the last block to wake decides waves and scrolling for
