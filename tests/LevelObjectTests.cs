@@ -7,9 +7,10 @@ using Xunit;
 public class LevelObjectTests
 {
     // The third hole of the first course holds the level objects.
-    private static GameHost ToWindyHole()
+    private static GameHost ToWindyHole(string savedSecrets = null)
     {
         GameHost host = World.ToHoleSelector();
+        if (savedSecrets != null) PlayerPrefs.SetString("secrets_Halloween2017", savedSecrets);
         host.Run("press DotMenuButton.OnButtonPressed 2", "frames 30", "tap 640 360", "frames 120");
         MasterAudio.PlayedSounds.Clear();
         return host;
@@ -166,6 +167,16 @@ public class LevelObjectTests
     }
 
     [Fact]
+    public void SavedProgressLongerThanTheCountKeepsItsFindsAndTakesNewOnes()
+    {
+        GameHost host = ToWindyHole("1011");
+        SecretObjectController secrets = Find<SecretObjectController>();
+        Assert.Equal((true, false, 1), (secrets.HasBeenFound(0), secrets.HasBeenFound(1), secrets.GetNumFound()));
+        BallAt(host, Object.FindObjectsOfType<SecretObject>().Single().transform.position);
+        Assert.Equal((2, "11"), (secrets.GetNumFound(), PlayerPrefs.GetString(secrets.SecretKey)));
+    }
+
+    [Fact]
     public void FindingEnoughSecretsUnlocksTheSecretHole()
     {
         GameAnalytics.Events.Clear();
@@ -190,6 +201,7 @@ public class LevelObjectTests
         GameScene.Instance.SetFlagActive(false);
         int playing = Playing();
         MasterAudio.PlayedSounds.Clear();
+        GameScene.Instance.SetFlagActive(true);
         GameScene.Instance.SetFlagActive(true);
         Assert.Equal(("Flag_Wind", playing + 1), (MasterAudio.PlayedSounds.Single(), Playing()));
         GameScene.Instance.SetFlagActive(false);

@@ -125,6 +125,21 @@ public class MenuTests
     }
 
     [Fact]
+    public void TheChampionshipLabelShowsAgainAfterACourseWithoutChampionship()
+    {
+        GameHost host = ToCourseSelector(data =>
+        {
+            data.HasUnlockedAllByCheat = true;
+            data.Courses[0].CanPlayChampionship = false;
+        });
+        OpenCourse(host, 0);
+        Assert.False(Map.ChampionshipModeText.gameObject.activeSelf);
+        host.Run("press MapSelectorView.OnCancelMapUI", "frames 30");
+        OpenCourse(host, 1);
+        Assert.True(Map.ChampionshipModeText.gameObject.activeSelf);
+    }
+
+    [Fact]
     public void ASecretHoleIsLeftOutOfTheCoursePanel()
     {
         GameHost host = ToCourseSelector(data =>
@@ -150,6 +165,17 @@ public class MenuTests
         Assert.Equal(new int[] { 3, 2, 0 }, Enumerable.Range(0, 3).Select(StarsOn));
 
         Assert.Contains("scene: CourseSelector\n", host.Run("press MapSelectorView.OnBack", "frames 120", "show"));
+    }
+
+    [Fact]
+    public void AHoleThatGivesNoStarsShowsNoneForItsBestScore()
+    {
+        ToHoleSelector(data =>
+        {
+            Played(data.Courses[0], 2);
+            data.Courses[0].Holes[0].GivesStars = false;
+        });
+        Assert.Equal(0, StarsOn(0));
     }
 
     [Fact]
@@ -225,6 +251,9 @@ public class MenuTests
         Assert.Same(Map.CourseInfoPortraitPanel, Map.CourseInfoContent.parent);
         Assert.Equal(Map.BGFadePortraitWidth, Map.CourseInfoBackgroundPanel.rectTransform.sizeDelta.x);
         Assert.Equal(0.7f, Card("Course1").transform.localScale.x);
+        Assert.Equal(100f, Card("Course2").LockedGroup.transform.localPosition.y);
+        Card("Course2").InitCourse(Card("Course2").Selector);
+        host.Run("frames 2");
         Assert.Equal(100f, Card("Course2").LockedGroup.transform.localPosition.y);
 
         host.Run("screen 1280 720", "frames 2");

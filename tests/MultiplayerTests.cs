@@ -186,6 +186,16 @@ public class MultiplayerTests : IDisposable
     }
 
     [Fact]
+    public void AnInvitationWithNoInviterAsksWithTheNameItsButtonShows()
+    {
+        GameHost host = ToCourseSelector();
+        TBM.Matchmaker.Invitations.Add(new UM_TBM_Invite { Id = "i", CreationTimestamp = DateTime.UtcNow, InvitedPlayerId = "me" });
+        SocialConfig.Connect(false);
+        host.Run(OpenMP, "frames 30", Pick);
+        Assert.Contains("Text: Invitation has invited you to a match. Accept?", host.Run("show"));
+    }
+
+    [Fact]
     public void SelectingAMatchShowsBothCardsAndWhetherItCanBePlayed()
     {
         GameHost host = ToCourseSelector();
@@ -259,6 +269,24 @@ public class MultiplayerTests : IDisposable
         MatchData sent = MatchData.Load(match);
         Assert.Equal(new[] { 3, 2, 0 }, sent.PlayerData[1].Turns.Take(3).Select(t => t.Score));
         Assert.Equal(2, sent.PlayerData[1].Turns[1].Shots.Count);
+    }
+
+    [Fact]
+    public void AMatchReloadedWhileWaitingForAnOpponentHandsOnMyFirstHoleWithItsShots()
+    {
+        GameHost host = ToCourseSelector();
+        UM_TBM_Match match = new UM_TBM_Match { Id = "m", Participants = { Player("me") } };
+        match.CurrentParticipant = match.Participants[0];
+        MatchData data = MatchData.Load(match);
+        data.Course = 0;
+        match.Data = data.ConvertToByteArray();
+        TBM.Matchmaker.Matches.Add(match);
+        SocialConfig.Connect(false);
+        host.Run(OpenMP, "frames 30", Pick, "press MapSelectorView.OnPlayMatch", "frames 30");
+        Putt(host, 2);
+        Assert.Null(match.CurrentParticipant);
+        MatchData sent = MatchData.Load(match);
+        Assert.Equal((2, 2), (sent.PlayerData[0].Turns[0].Score, sent.PlayerData[0].Turns[0].Shots.Count));
     }
 
     // The signed-in player opens their match, watches the other's last hole where there is one

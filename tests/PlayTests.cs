@@ -329,4 +329,56 @@ public class PlayTests
         Assert.Equal(Tee, ball.transform.position);
         Assert.False(ball.IsOutOfBounds());
     }
+
+    [Fact]
+    public void ARetakenShotLaunchesFromItsRecordedSurface()
+    {
+        PlayerCamera rig;
+        GameHost host = ToHole(out rig);
+        Putt(rig.Ball, new Vector3(0.3f, 0f, 0f));
+        host.Run("frames 30");
+        MatchData.ShotData shot = new MatchData.ShotData();
+        shot.MakeShot(new Vector3(2.5f, 0.075f, 0.5f), new Vector3(2f, 2f, 0f), 0.3f, false, false, 1);
+        rig.Ball.SetReplayShotData(shot);
+        rig.Ball.RetakeLastShot();
+        Assert.Contains("on Grass", host.Run("show"));
+        Assert.False(rig.Ball.RigidBody.isKinematic);
+    }
+
+    [Fact]
+    public void AReplayedShotThatEndsOnTheGreenRestsOnIt()
+    {
+        PlayerCamera rig;
+        GameHost host = ToHole(out rig);
+        GameScene.InOnlineGame = true;
+        MatchData.ShotData shot = new MatchData.ShotData();
+        shot.AddShotTimeData(new Vector3(4f, 0.075f, 3.5f), Vector3.zero);
+        rig.Ball.SetReplayShotData(shot);
+        rig.Ball.Launch(new Vector3(2f, 0f, 0f), 0.5f, true, false, true);
+        string shown = host.Run("frames 5", "show");
+        Assert.Contains("ball at: 4.00,0.08,3.50 on CutGrass", shown);
+        Assert.Contains("resting: true", shown);
+    }
+
+    [Fact]
+    public void AReleasedTouchAimKeepsThePowerHeldBeforeTheFingerLifts()
+    {
+        PlayerCamera rig;
+        GameHost host = ToHole(out rig);
+        rig.BallEndInaccuracy = 0f;
+        Func<float, float> putt = lift =>
+        {
+            Pull(host, rig, 60f, 0f, true);
+            Input.SetTouches(new Touch());
+            host.Run("frames 15");
+            Input.SetMousePosition(Input.mousePosition - new Vector3(0f, lift, 0f));
+            host.Run("frames 3", "release");
+            Input.SetTouches();
+            float speed = rig.Ball.RigidBody.velocity.magnitude;
+            rig.Ball.MovePosition(Tee);
+            host.Run("frames 40");
+            return speed;
+        };
+        Assert.Equal(putt(0f), putt(100f), 3);
+    }
 }

@@ -35,6 +35,7 @@ public class PublicCallTests
         timer.Pause();
         Time.timeScale = 0f;
         host.Run("frames 30");
+        Assert.Equal((0.04f, false), ((float)Math.Round(timer.Elapsed, 2), timer.Expired));
         timer.Resume();
         Assert.Equal((0.04f, 0.04f), ((float)Math.Round(timer.Elapsed, 2), (float)Math.Round(game.Elapsed, 2)));
         host.Run("frames 28");

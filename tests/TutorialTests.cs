@@ -180,11 +180,54 @@ public class TutorialTests
         }
     }
 
+    [Fact]
+    public void ATutorialBoxSitsHalfItsHeightAboveItsAuthoredPlace()
+    {
+        GameHost host = Taught();
+        TutorialUI ui = GameUI.Instance.TutorialUI;
+        ui.Box.localPosition = new Vector3(0f, -200f, 0f);
+        TutorialData data = Tutorial(TutorialData.TutorialType.AimBall);
+        ui.ShowTutorial(data);
+        host.Run("frames 1");
+        Assert.Equal(-200f + Mathf.Abs(ui.Box.sizeDelta.y) * 0.5f * data.PositionScaleY, ui.Box.localPosition.y, 3);
+        Assert.Equal(1f, ui.Canvas.alpha);
+    }
+
+    [Fact]
+    public void ATutorialShownWhileTheLastOneFadesStaysAndTheOldCallbackNeverRuns()
+    {
+        GameHost host = Taught();
+        TutorialUI ui = GameUI.Instance.TutorialUI;
+        bool calledBack = false;
+        ui.ShowTutorial(Tutorial(TutorialData.TutorialType.AimBall));
+        host.Run("frames 2");
+        ui.CompleteTutorial(() => calledBack = true);
+        host.Run("frames 5");
+        ui.ShowTutorial(Tutorial(TutorialData.TutorialType.ShootBall));
+        host.Run("frames 60");
+        Assert.True(ui.gameObject.activeSelf);
+        Assert.Equal(1f, ui.Canvas.alpha);
+        Assert.False(calledBack);
+    }
+
     // The first hole, played on the touch screen.
     private static GameHost Hole(string folder)
     {
         Touchscreen();
         return World.ToFirstHole(folder);
+    }
+
+    // The first hole with every tutorial already passed, so the game shows none itself.
+    private static GameHost Taught()
+    {
+        string folder = World.NewDataFolder();
+        Save(folder, true, true, true);
+        return Hole(folder);
+    }
+
+    private static TutorialData Tutorial(TutorialData.TutorialType type)
+    {
+        return GameScene.Instance.GameData.GetTutorial(type);
     }
 
     // A touch switches InputHelper back from the gamepad.
