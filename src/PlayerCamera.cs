@@ -127,7 +127,7 @@ public class PlayerCamera : GameObjectExt
 	float _moveRestoreRatio = 0;
 	Vector3 _oldMoveTarget;
 
-	bool _wasAiming;
+	bool _wasRealShot;
 	bool _hasAimedEnough;
 	bool _hadRiskyShot;
 	bool _lastRiskyShotWasPerfect;
@@ -217,7 +217,7 @@ public class PlayerCamera : GameObjectExt
 		
 		_passedCancelTutorial = GameData.PassedCancelTutorial;
 		
-		QualitySettingData QualityInfo = QualitySettingData.GetQualityInfo();
+		QualitySettingData qualityInfo = QualitySettingData.GetQualityInfo();
 
 		// Gamepad players skip the drag-to-look tutorials and get the free-look tutorial instead.
 		if (InputHelper.IsUsingGamepad && !_passedAimBallTutorial)
@@ -339,7 +339,7 @@ public class PlayerCamera : GameObjectExt
 		transform.position = LookTarget.position;
 		_oldBlendTargetPos = transform.position;
 
-		_canShowArcShadow = QualityInfo.EnableArcShadow;
+		_canShowArcShadow = qualityInfo.EnableArcShadow;
 		if (!_canShowArcShadow)
 		{
 			ArcLineShadowProjector.gameObject.SetActive(false);
@@ -581,9 +581,9 @@ public class PlayerCamera : GameObjectExt
 					if (!GameData.InvertAimDir)
 						diff *= -1;
 
-					float sign = Mathf.Sign(diff) * (Screen.width > Screen.height ? AimAmountCurve : AimAmountCurvePortrait).Evaluate(Mathf.Abs(diff));
+					float aimAmount = Mathf.Sign(diff) * (Screen.width > Screen.height ? AimAmountCurve : AimAmountCurvePortrait).Evaluate(Mathf.Abs(diff));
 					Vector3 angles = transform.eulerAngles;
-					angles.y = _startAimAngle.y + sign * AimAmountAtEdges;
+					angles.y = _startAimAngle.y + aimAmount * AimAmountAtEdges;
 					transform.eulerAngles = angles;
 					_rotateSpeed.y = 0;
 				}
@@ -676,7 +676,7 @@ public class PlayerCamera : GameObjectExt
 								_lastAimAmount = _startTouch;
 								_timeAimIsStuck = 0;
 								_hasAimedEnough = false;
-								_wasAiming = false;
+								_wasRealShot = false;
 								_startAimAngle = transform.eulerAngles;
 								_lastStickAimRatio = 0;
 
@@ -815,9 +815,9 @@ public class PlayerCamera : GameObjectExt
 		#region Process aiming
 		if (_aimingBall)
 		{
-			Vector3 bottomVec = new Vector3(.5f * Screen.width, .5f * Screen.height, 0);
-			_lastAimTouch = Vector3.MoveTowards(_lastAimTouch, bottomVec, Time.deltaTime * 200);
-			_startTouch = Mathf.MoveTowards(_startTouch, bottomVec.x / Screen.width, Time.deltaTime * 200);
+			Vector3 screenCentre = new Vector3(.5f * Screen.width, .5f * Screen.height, 0);
+			_lastAimTouch = Vector3.MoveTowards(_lastAimTouch, screenCentre, Time.deltaTime * 200);
+			_startTouch = Mathf.MoveTowards(_startTouch, screenCentre.x / Screen.width, Time.deltaTime * 200);
 
 			// Pull strength is how far the touch sits below its start, as a fraction of screen
 			// height. It is doubled and capped, so half a screen is full power.
@@ -828,21 +828,20 @@ public class PlayerCamera : GameObjectExt
 			}
 
 			screenRatio = 2 * Mathf.Min(.5f, screenRatio);
-			bool allowBottomAimEdge = false;
+			bool inCancelZone = false;
 			if (_hasUsedSticks)
 			{
 				screenRatio = -stickVert;
 			}
 			else
 			{
-				float margin = BottomScreenCancelInches;
 				// A pull past the last BottomScreenCancelInches of the screen, or a touch outside
 				// the side band, cancels the shot instead of firing it.
-				float realCancelRatio = Screen.dpi == 0 ? BottomScreenCancelRatio : (1 - margin * Screen.dpi / Screen.height);
+				float realCancelRatio = Screen.dpi == 0 ? BottomScreenCancelRatio : (1 - BottomScreenCancelInches * Screen.dpi / Screen.height);
 
 				if (screenRatio > realCancelRatio)
 				{
-					allowBottomAimEdge = true;
+					inCancelZone = true;
 				}
 				else
 				{
@@ -850,7 +849,7 @@ public class PlayerCamera : GameObjectExt
 					float halfMargin = EdgeAimScreenRatio * .5f;
 					if (Mathf.Abs(diff) > halfMargin)
 					{
-						allowBottomAimEdge = true;
+						inCancelZone = true;
 					}
 				}
 
@@ -875,8 +874,8 @@ public class PlayerCamera : GameObjectExt
 					targetSurface = t.TerrainConfig.GetSurfaceDataFromIndex(tb.TileIndex);
 				}
 			}
-			float cancelIn = Screen.dpi == 0 ? 9 : (Screen.height / Screen.dpi);
-			float marginForCancel = cancelIn < 3 ? BottomScreenEdgeMarginPhones : BottomScreenEdgeMargin;
+			float screenHeightInches = Screen.dpi == 0 ? 9 : (Screen.height / Screen.dpi);
+			float marginForCancel = screenHeightInches < 3 ? BottomScreenEdgeMarginPhones : BottomScreenEdgeMargin;
 			screenRatio = PullBackCurve.Evaluate(screenRatio);
 
 			// Past 1 - margin on a surface that allows it, the pull becomes a risky shot once it
@@ -903,7 +902,7 @@ public class PlayerCamera : GameObjectExt
 				screenRatio = Mathf.Min(1, MathHelper.InverseLerp(0, 1 - marginForCancel, screenRatio));	
 			}
 			
-			float startScreen = screenRatio;
+			float strengthRatio = screenRatio;
 
 			Vector3 aimDir = CameraObj.transform.forward;
 			aimDir.y = 0;
@@ -916,7 +915,7 @@ public class PlayerCamera : GameObjectExt
             bool stickToSurface = false;
             float frictionForPutt = .5f;
 
-			float riskyMinCancel = 6;
+			float riskyInaccuracyMultiplier = 6;
 
 			float riskyStrengthScalar = 1;
 
@@ -927,9 +926,9 @@ public class PlayerCamera : GameObjectExt
 
             if (targetSurface != null)
             {	
-				startScreen *= targetSurface.StrengthMultiplier;				
+				strengthRatio *= targetSurface.StrengthMultiplier;				
 				inaccuracyScalar *= targetSurface.InaccuracyMultiplier;
-				riskyMinCancel = targetSurface.RiskyShotInaccuracyMultiplier;
+				riskyInaccuracyMultiplier = targetSurface.RiskyShotInaccuracyMultiplier;
 				riskyStrengthScalar = targetSurface.RiskyShotStrengthMultiplier;
 				strengthScalar *= targetSurface.PredictionArcRatio;
 				aimDir.y *= targetSurface.PitchMultiplier;
@@ -947,7 +946,7 @@ public class PlayerCamera : GameObjectExt
 			
 			// Putting surfaces use MaxPuttStrength for the top of the power range instead of
 			// MaxStrength.
-			float power = Mathf.Lerp(Ball.MinStrength, stickToSurface ? Ball.MaxPuttStrength : Ball.MaxStrength, startScreen);
+			float power = Mathf.Lerp(Ball.MinStrength, stickToSurface ? Ball.MaxPuttStrength : Ball.MaxStrength, strengthRatio);
 			bool canRiskyShot = useRisky && !stickToSurface;
 			float riskyShakiness = 1;
 			float riskyCircleMagnitude = 1;
@@ -973,46 +972,46 @@ public class PlayerCamera : GameObjectExt
 
 			if (stickToSurface)
 			{
-				targetHeight = Mathf.Lerp(NearHeightPutting, FarHeightPutting, startScreen);
+				targetHeight = Mathf.Lerp(NearHeightPutting, FarHeightPutting, strengthRatio);
 			}
 			else
 			{
-				targetHeight = Mathf.Lerp(NearHeight, FarHeight, startScreen);
+				targetHeight = Mathf.Lerp(NearHeight, FarHeight, strengthRatio);
 			}
 
 			// Power above 10% that is not in a cancel zone counts as a real shot. Only then does
 			// releasing launch the ball.
-			bool ballDoneFirstBounce = screenRatio > .1f && !allowBottomAimEdge;
-			if (ballDoneFirstBounce)
+			bool isRealShot = screenRatio > .1f && !inCancelZone;
+			if (isRealShot)
 			{
 				_hasAimedEnough = true;
 			}
 
 			// Setup cancel arrows
-			if (_wasAiming != ballDoneFirstBounce)
+			if (_wasRealShot != isRealShot)
 			{
 				if (OnShowCancelShotPromptChanged != null && _hasAimedEnough)
 				{
-					if (!ballDoneFirstBounce && !_passedCancelTutorial && _shownCancelTutorial)
+					if (!isRealShot && !_passedCancelTutorial && _shownCancelTutorial)
 					{
 						_passedCancelTutorial = true;					
 						GameData.PassedCancelTutorial = true;
 						GameUI.Instance.SecondaryTutorialUI.CompleteTutorial(null);
 					}
 
-					OnShowCancelShotPromptChanged.Invoke(!ballDoneFirstBounce);
+					OnShowCancelShotPromptChanged.Invoke(!isRealShot);
 				}
 
-				_wasAiming = ballDoneFirstBounce;
+				_wasRealShot = isRealShot;
 			}
 			
-			Vector3 bottomAngles = transform.eulerAngles;
-			float targetPitch = Mathf.Lerp(NearPitch, FarPitch, startScreen);
+			Vector3 pivotAngles = transform.eulerAngles;
+			float targetPitch = Mathf.Lerp(NearPitch, FarPitch, strengthRatio);
             // Pitch moves toward the target at 50 degrees per second and never goes past MaxPitch.
-            bottomAngles.x = Mathf.Min(Mathf.MoveTowardsAngle(bottomAngles.x, targetPitch, 360 * 50 * Time.deltaTime / 360), MaxPitch);
-            transform.eulerAngles = bottomAngles;
+            pivotAngles.x = Mathf.Min(Mathf.MoveTowardsAngle(pivotAngles.x, targetPitch, 360 * 50 * Time.deltaTime / 360), MaxPitch);
+            transform.eulerAngles = pivotAngles;
 
-			_blendCameraHeightInstantly = _blendingFromTouch ? false : true;
+			_blendCameraHeightInstantly = !_blendingFromTouch;
 
 			float perpendicular = targetPos.x / Screen.width - _startTouch;
 			perpendicular = stickToSurface ? 0 : MathHelper.MapValueOntoRangeSmooth(perpendicular, -0.5f, 0.5f, (AimArcOffset * 0.25f), AimArcOffset);
@@ -1059,11 +1058,11 @@ public class PlayerCamera : GameObjectExt
 
 			if (stickToSurface)
 			{
-				PredictPutt(Ball.Transform.position, aimDir * power * strengthScalar, startScreen, frictionForPutt, out impactPosition, out focusPosition);				
+				PredictPutt(Ball.Transform.position, aimDir * power * strengthScalar, strengthRatio, frictionForPutt, out impactPosition, out focusPosition);				
 			}
 			else
 			{
-				UpdateTrajectory(Ball.Transform.position, aimDir * power * strengthScalar * 1.05f, startScreen, screenRatio, out impactPosition, out focusPosition, false);		
+				UpdateTrajectory(Ball.Transform.position, aimDir * power * strengthScalar * 1.05f, strengthRatio, screenRatio, out impactPosition, out focusPosition, false);		
 			}
 
 			backVec.y = Ball.Transform.position.y;
@@ -1079,14 +1078,14 @@ public class PlayerCamera : GameObjectExt
 			}
 			else
 			{
-				cameraFocusRatio = Mathf.Lerp(MinCameraFocusRatio, MaxCameraFocusRatio, startScreen);
+				cameraFocusRatio = Mathf.Lerp(MinCameraFocusRatio, MaxCameraFocusRatio, strengthRatio);
 			}
 
 			backVec = Vector3.Lerp(Ball.Transform.position, focusPosition, cameraFocusRatio);
 			backVec.y = Ball.Transform.position.y;
 
-			ImpactProjector.gameObject.SetActive(ballDoneFirstBounce && !stickToSurface);
-			if (ballDoneFirstBounce)
+			ImpactProjector.gameObject.SetActive(isRealShot && !stickToSurface);
+			if (isRealShot)
 			{
 				Color projColor = Color.Lerp(PowerShotFocusedColor, PowerShotNormalColor, canRiskyShot ? riskyShakiness : 1);
 				ImpactProjector.material.SetColor("_Color", projColor);
@@ -1094,7 +1093,7 @@ public class PlayerCamera : GameObjectExt
 				float startPredictFXScale = predictFXScale;
 				if (canRiskyShot)
 				{
-					startPredictFXScale = Mathf.Lerp(predictFXScale, predictFXScale * riskyMinCancel * Mathf.Lerp(.3f, 1, riskyCircleMagnitude), riskyRatio);
+					startPredictFXScale = Mathf.Lerp(predictFXScale, predictFXScale * riskyInaccuracyMultiplier * Mathf.Lerp(.3f, 1, riskyCircleMagnitude), riskyRatio);
 				}
                 ImpactProjector.orthographicSize = PredictionFXScaleMin * (startPredictFXScale + 0.5f) * 1.5f;
 			}
@@ -1106,8 +1105,8 @@ public class PlayerCamera : GameObjectExt
 					// The risky-shot wobble grows with the inaccuracy and the shake phase. Perlin
 					// noise over time moves the power ±2–6% and the yaw ±5 degrees, so the arc
 					// drifts smoothly.
-					float adjustedDiff = predictFXScale * Mathf.Lerp(predictFXScale, predictFXScale * riskyMinCancel, riskyRatio);
-					float xOff = Mathf.PerlinNoise(239874, (Time.time - _riskyShotCycleStartTime) * 1);
+					float adjustedDiff = predictFXScale * Mathf.Lerp(predictFXScale, predictFXScale * riskyInaccuracyMultiplier, riskyRatio);
+					float xOff = Mathf.PerlinNoise(239874, Time.time - _riskyShotCycleStartTime);
 					float zOff = Mathf.PerlinNoise(123787, (Time.time - _riskyShotCycleStartTime) * 0.7f);
 
 					float upperLimit = Mathf.Lerp(1.05f, 1.01f, riskyShakiness);
@@ -1122,11 +1121,11 @@ public class PlayerCamera : GameObjectExt
 					aimDir = Quaternion.Euler(0, targetAngleOffset, 0) * aimDir;
 					power *= multiplier;
 
-					UpdateTrajectory(Ball.Transform.position, aimDir * power * strengthScalar, startScreen, screenRatio, out impactPosition, out focusPosition, ballDoneFirstBounce);
+					UpdateTrajectory(Ball.Transform.position, aimDir * power * strengthScalar, strengthRatio, screenRatio, out impactPosition, out focusPosition, isRealShot);
 				}
 				else
 				{
-					UpdateTrajectory(Ball.Transform.position, aimDir * power * strengthScalar * 1.05f, startScreen, screenRatio, out impactPosition, out focusPosition, ballDoneFirstBounce);
+					UpdateTrajectory(Ball.Transform.position, aimDir * power * strengthScalar * 1.05f, strengthRatio, screenRatio, out impactPosition, out focusPosition, isRealShot);
 				}
 			}
 
@@ -1150,11 +1149,10 @@ public class PlayerCamera : GameObjectExt
                 }
             }
 
-			bool userFinishedAiming = true;
-			if (Input.GetMouseButtonUp(0) || (_inToggleAimMode && oldAimMode && (Input.GetButtonDown("PadA") || (userFinishedAiming && _aimedWithTouch && Input.touchCount == 0))))
+			if (Input.GetMouseButtonUp(0) || (_inToggleAimMode && oldAimMode && (Input.GetButtonDown("PadA") || (_aimedWithTouch && Input.touchCount == 0))))
 			{
 				#region Launch ball!
-				if (!allowBottomAimEdge)
+				if (!inCancelZone)
 				{
                     if (_aimedWithTouch)
                     {
@@ -1185,7 +1183,7 @@ public class PlayerCamera : GameObjectExt
 						OnShowCancelShotPromptChanged.Invoke(false);
 					}
 
-					if (ballDoneFirstBounce)
+					if (isRealShot)
 					{
 						if (!_passedShootBallTutorial)
 						{							
@@ -1221,10 +1219,10 @@ public class PlayerCamera : GameObjectExt
 							power *= RainObject.RainInstance.PuttingStrengthScalar;
 						}
 
-						Ball.Launch(aimDir * power, startScreen, stickToSurface, canRiskyShot, false);
+						Ball.Launch(aimDir * power, strengthRatio, stickToSurface, canRiskyShot, false);
 						// A risky shot counts as perfect when it is released while shakiness is
 						// under 0.1.
-						GameScene.Instance.GameData.DoShot(startScreen, canRiskyShot, stickToSurface, canRiskyShot && riskyShakiness < .1f);
+						GameScene.Instance.GameData.DoShot(strengthRatio, canRiskyShot, stickToSurface, canRiskyShot && riskyShakiness < .1f);
 						_timeSinceShot = 0;
 						if (stickToSurface || !canRiskyShot)
 						{
@@ -1293,14 +1291,14 @@ public class PlayerCamera : GameObjectExt
         height = _blendCameraHeightInstantly ? targetHeight : MathHelper.SmoothLerp(_initCameraDist, targetHeight, _cameraDistLerp);
         _blendCameraHeightInstantly = false;
 
-        float l = camPos.x;
+        float sideOffset = camPos.x;
 
 		// The distance sets the length of the y/z direction only. x is a sideways offset that is
 		// kept apart.
 		camPos.x = 0;
 		camPos.Normalize();
 		camPos *= height;
-		camPos.x = l;
+		camPos.x = sideOffset;
 		CameraObj.transform.localPosition = camPos;
 
         if (Ball.IsResting())
@@ -1398,14 +1396,14 @@ public class PlayerCamera : GameObjectExt
 			if (newTouchPos.SquareDistance(_lastTouchPos) > 0)
 			{				
                 int mask = MiscHelper.GetLayerMask("LookTest");
-                Ray ra = CameraObj.ScreenPointToRay(newTouchPos);
-                Ray radragStart = CameraObj.ScreenPointToRay(_lastTouchPos);
-                RaycastHit hit, hit2;
-                if (Physics.Raycast(ra, out hit, 200, mask) && Physics.Raycast(radragStart, out hit2, 200, mask))
+                Ray touchRay = CameraObj.ScreenPointToRay(newTouchPos);
+                Ray lastTouchRay = CameraObj.ScreenPointToRay(_lastTouchPos);
+                RaycastHit touchHit, lastTouchHit;
+                if (Physics.Raycast(touchRay, out touchHit, 200, mask) && Physics.Raycast(lastTouchRay, out lastTouchHit, 200, mask))
                 {
                     // Panning moves the look target by the ground-space gap between the previous
                     // and current touch hits, so the touched ground point stays under the finger.
-                    Vector3 newPos = LookTarget.position + hit2.point - hit.point;
+                    Vector3 newPos = LookTarget.position + lastTouchHit.point - touchHit.point;
 					if (_mainTerrain != null)
 					{
 						Rect r = _mainTerrain.GetBounds();
@@ -1578,8 +1576,8 @@ public class PlayerCamera : GameObjectExt
 			{
 				// Wind is scaled by height above the launch point and clamped at zero, so a ball
 				// below its start gets only the base wind.
-				float heightRatio = Mathf.Max(0, currentPos.y - initialPosition.y);
-				currentVelocity += wind.GetResolvedWind(origWind, heightRatio, step);
+				float heightAboveStart = Mathf.Max(0, currentPos.y - initialPosition.y);
+				currentVelocity += wind.GetResolvedWind(origWind, heightAboveStart, step);
 			}
 
 			Vector3 newPosition = currentPos + currentVelocity * step + firstHalfGrav;
@@ -1589,8 +1587,7 @@ public class PlayerCamera : GameObjectExt
 			if (!hasHitFloor && Physics.Raycast(currentPos, lineVec.normalized, out hit, lineVec.magnitude, mask))
 			{
 				hasHitFloor = true;
-				Vector3 impactPoint = hit.point + new Vector3(0, 0.1f, 0);
-				impactPosition = impactPoint;
+				impactPosition = hit.point + new Vector3(0, 0.1f, 0);
 				if (showArc)
 				{
 					// After a hit, the rest of the 24 line points collapse onto the last free
@@ -1610,8 +1607,8 @@ public class PlayerCamera : GameObjectExt
 			{
 				hasFoundFocus = true;
 
-				float line = Mathf.InverseLerp(currentPos.y, newPosition.y, initialPosition.y);
-				focusPosition = Vector3.Lerp(currentPos, newPosition, line);
+				float crossingFraction = Mathf.InverseLerp(currentPos.y, newPosition.y, initialPosition.y);
+				focusPosition = Vector3.Lerp(currentPos, newPosition, crossingFraction);
 			}
 
 			currentPos = newPosition;
@@ -1640,10 +1637,10 @@ public class PlayerCamera : GameObjectExt
             Vector3 forward = impactPosition - initialPosition;
             forward.y = 0;
 
-            Vector3 newTestForward = initialPosition;
-            newTestForward.y = ArcLineShadowProjector.transform.parent.position.y;
+            Vector3 shadowPivotPos = initialPosition;
+            shadowPivotPos.y = ArcLineShadowProjector.transform.parent.position.y;
 
-            ArcLineShadowProjector.transform.parent.position = newTestForward;
+            ArcLineShadowProjector.transform.parent.position = shadowPivotPos;
             ArcLineShadowProjector.transform.parent.forward = forward.normalized;
 
             ArcLineShadowProjector.transform.parent.localScale = new Vector3(diff, diff, diff);
@@ -1667,11 +1664,11 @@ public class PlayerCamera : GameObjectExt
                 // Each frame the shake rotates toward a random point around the original angles,
                 // and the intensity fades by _cameraShakeDecay per second. The angles are reset
                 // when the shake ends.
-                Vector3 targetOffset = new Vector3(originalCameraAngles.x + UnityEngine.Random.Range(-_cameraShakeIntensity, _cameraShakeIntensity) * .5f,
+                Vector3 shakeAngles = new Vector3(originalCameraAngles.x + UnityEngine.Random.Range(-_cameraShakeIntensity, _cameraShakeIntensity) * .5f,
                     originalCameraAngles.y + UnityEngine.Random.Range(-_cameraShakeIntensity, _cameraShakeIntensity) * .2f, originalCameraAngles.z);
-                targetOffset.x = Mathf.MoveTowardsAngle(CameraObj.transform.localEulerAngles.x, targetOffset.x, Time.deltaTime * .5f * 10);
-                targetOffset.y = Mathf.MoveTowardsAngle(CameraObj.transform.localEulerAngles.y, targetOffset.y, Time.deltaTime * .2f * 10);
-                CameraObj.transform.localEulerAngles = targetOffset;
+                shakeAngles.x = Mathf.MoveTowardsAngle(CameraObj.transform.localEulerAngles.x, shakeAngles.x, Time.deltaTime * .5f * 10);
+                shakeAngles.y = Mathf.MoveTowardsAngle(CameraObj.transform.localEulerAngles.y, shakeAngles.y, Time.deltaTime * .2f * 10);
+                CameraObj.transform.localEulerAngles = shakeAngles;
                 _cameraShakeIntensity -= _cameraShakeDecay * Time.deltaTime;
                 yield return null;
             }
