@@ -237,18 +237,18 @@ public class GolfBall : MonoBehaviour
 					}
 				}
            
-                Vector3 vel2 = pos - Transform.position;
+                Vector3 slideVelocity = pos - Transform.position;
 				// A frame with zero deltaTime, such as a paused game, would otherwise divide by
 				// zero.
 				if (Time.deltaTime > 0f)
 				{
-					vel2 /= Time.deltaTime;
+					slideVelocity /= Time.deltaTime;
 				}
-				float vv = vel2.magnitude;
+				float speed = slideVelocity.magnitude;
 				// The spin axis is perpendicular to the direction to the hole, so the ball appears
 				// to roll toward it at 200 degrees per unit/s of movement.
 				Vector3 dir = -Vector3.Cross(_dirToHole.normalized, Vector3.up);
-				Transform.RotateAround(pos, dir, vv * 200f * Time.deltaTime);
+				Transform.RotateAround(pos, dir, speed * 200f * Time.deltaTime);
 
                 Transform.position = pos;
 			}
@@ -336,18 +336,18 @@ public class GolfBall : MonoBehaviour
                                         friction = Mathf.Min(1f, friction * (surfaceData.StickToSurface ? RainObject.RainInstance.PuttingFrictionScalar : RainObject.RainInstance.FrictionScalar));
                                     }
 
-                                    float mag2 = _puttingVelocity.magnitude;
+                                    float rollSpeed = _puttingVelocity.magnitude;
                                     // Rolling speed decays in proportion to friction cubed times
                                     // 25 per second. For example, friction 0.4 gives 0.064 × 25 =
                                     // 1.6, so at dt 0.0167 about 2.7% is lost per frame. A large
                                     // friction times a long frame could go below zero, which is
                                     // why the result is clamped at 0 below.
-                                    mag2 -= friction * friction * friction * 25f * Time.deltaTime * mag2;
-                                    mag2 = Mathf.Max(0f, mag2);
-                                    _puttingVelocity = _puttingVelocity.normalized * mag2;
+                                    rollSpeed -= friction * friction * friction * 25f * Time.deltaTime * rollSpeed;
+                                    rollSpeed = Mathf.Max(0f, rollSpeed);
+                                    _puttingVelocity = _puttingVelocity.normalized * rollSpeed;
                                     // A ball stopped by friction adds rest time again on top of
                                     // the slow-speed increment above.
-                                    if (mag2 == 0f)
+                                    if (rollSpeed == 0f)
                                     {
                                         _timeAtRestSpeed += Time.deltaTime;
                                     }
@@ -365,14 +365,14 @@ public class GolfBall : MonoBehaviour
 						// normal's y, so flatter ground pulls less.
 						var rot = Quaternion.LookRotation(hit.normal);
 						rot *= Quaternion.Euler(90, 0f, 0f);
-						Vector3 dir2 = rot * Vector3.forward;
-						dir2.x = -dir2.x * dir2.y;
-						dir2.z = -dir2.z * dir2.y;
+						Vector3 downhill = rot * Vector3.forward;
+						downhill.x = -downhill.x * downhill.y;
+						downhill.z = -downhill.z * downhill.y;
 
 						// The slope pull eases in and reaches full strength once normal.y drops to
 						// 0.75 or below. For example, normal.y 0.9 feeds 0.4 into the ease curve.
 						float lerp = iTween.FloatInterp(0f, 1f, Mathf.Min(1f, (1f - hit.normal.y) * 4), iTween.EaseType.easeOutCirc);
-						_puttingVelocity -= Physics.gravity.y * dir2 * Time.deltaTime * lerp;
+						_puttingVelocity -= Physics.gravity.y * downhill * Time.deltaTime * lerp;
 					}
 
 					// The ball settles only after staying slow for longer than MinTimeToRest. It
@@ -472,8 +472,8 @@ public class GolfBall : MonoBehaviour
 				dir.y = 0f;
 				float mag = dir.magnitude;
 				dir.Normalize();
-				Vector3 dir2 = -Vector3.Cross(dir, Vector3.up);
-				Transform.RotateAround(Transform.position, dir2, mag * 100f * Time.deltaTime);
+				Vector3 spinAxis = -Vector3.Cross(dir, Vector3.up);
+				Transform.RotateAround(Transform.position, spinAxis, mag * 100f * Time.deltaTime);
 			}
 
             // In physics mode, the roll-mode state is cleared every frame so a later switch to
@@ -727,8 +727,8 @@ public class GolfBall : MonoBehaviour
                 OnOutOfBounds();
             }
 
-            float time2 = Time.time;
-            while (Time.time < time2 + 0.5f)
+            float startTime = Time.time;
+            while (Time.time < startTime + 0.5f)
             {
                 yield return null;
             }
@@ -1145,12 +1145,12 @@ public class GolfBall : MonoBehaviour
                     {
                         // A water block is looked up only so PlayImpactFX picks the water effect
                         // and sound. The effect is still placed at the ball.
-                        var collider = GameObject.FindObjectsOfType<TerrainBlock>();
-                        for (int i = 0; i < collider.Length; i++)
+                        var blocks = GameObject.FindObjectsOfType<TerrainBlock>();
+                        for (int i = 0; i < blocks.Length; i++)
                         {
-                            if (collider[i].SurfaceType == TerrainTile.ETileType.Water)
+                            if (blocks[i].SurfaceType == TerrainTile.ETileType.Water)
                             {
-                                PlayImpactFX(collider[i].transform);
+                                PlayImpactFX(blocks[i].transform);
                                 break;
                             }
                         }

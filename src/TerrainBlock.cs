@@ -134,13 +134,13 @@ public class TerrainBlock : MonoBehaviour {
             {
                 // The water prefab takes over drawing and collision, so the tile's own renderer
                 // and collider are switched off and nothing after this runs for water.
-                Water = (WaterBlock)Instantiate(waterBlockPrefab, transform.position, transform.rotation);
+                Water = Instantiate(waterBlockPrefab, transform.position, transform.rotation);
                 Water.transform.parent = transform;
                 Water.transform.localPosition = Vector3.zero;
                 Water.transform.localRotation = Quaternion.identity;
 
                 //turn off rendering and colliders for the parent tile
-                ((MeshFilter)Filter).GetComponent<Renderer>().enabled = false;
+                Filter.GetComponent<Renderer>().enabled = false;
                 MeshHits.enabled = false;
             }
             return;
@@ -150,7 +150,7 @@ public class TerrainBlock : MonoBehaviour {
 			//not water but has a water block, so destroy it
             DestroyImmediate(Water.gameObject);
             Water = null;
-            ((MeshFilter)Filter).GetComponent<Renderer>().enabled = true;
+            Filter.GetComponent<Renderer>().enabled = true;
             MeshHits.enabled = true;
         }
 
@@ -223,9 +223,8 @@ public class TerrainBlock : MonoBehaviour {
 		float yMult = (float)Config.SourceTexture.height / (float)Config.TextureSourceHeight;
 		int texWidth = (int)(xMult * Config.TileWidth);
 		int texHeight = (int)(yMult * Config.TileWidth);
-		// Integer division happens before the float cast, so this is already a whole count of
-		// tiles per row.
-		int numTilesWide = Mathf.FloorToInt ((float)(Config.SourceTexture.width / texWidth));
+		// Integer division, so this is already a whole count of tiles per row.
+		int numTilesWide = Mathf.FloorToInt (Config.SourceTexture.width / texWidth);
 
 		//convert ints to uv space
 		float xWidth = (float)texWidth / (float)Config.SourceTexture.width;
@@ -235,7 +234,7 @@ public class TerrainBlock : MonoBehaviour {
 		float xScale = ((texWidth - 4f)/Config.SourceTexture.width);
 		float tileOffsetX = (edgeTileIdx % numTilesWide) * xWidth;
 
-		float tileOffsetY = Mathf.FloorToInt ((float)(edgeTileIdx / numTilesWide)) * yHeight;
+		float tileOffsetY = Mathf.FloorToInt (edgeTileIdx / numTilesWide) * yHeight;
 		tileOffsetX += 2f/Config.SourceTexture.width;
 		// Sheet rows count down from the top while UV v counts up, so the row offset is flipped.
 		tileOffsetY = 1f - tileOffsetY - yHeight;
@@ -251,7 +250,7 @@ public class TerrainBlock : MonoBehaviour {
 
 		//mesh block
 		float offsetX = (tileIndex % numTilesWide)*xWidth;
-		float offsetY = (Mathf.FloorToInt ((float)(tileIndex / numTilesWide))) * yHeight;
+		float offsetY = (Mathf.FloorToInt (tileIndex / numTilesWide)) * yHeight;
 		offsetX += 2f/Config.SourceTexture.width;
 		offsetY -= 2f/Config.SourceTexture.height;
 		// Starts from 2 rather than 1, placing this rect one texture height above the edge rect's
