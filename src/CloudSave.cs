@@ -295,12 +295,12 @@ public static class CloudSave {
 		else if (dataKey.StartsWith("course"))
 		{
 			// For example, "course_2" gives index 2. An index outside Courses is ignored.
-			string hole = dataKey.Remove(0, "course_".Length);
-			int holeIdx = System.Convert.ToInt32(hole);
+			string courseIndexText = dataKey.Remove(0, "course_".Length);
+			int courseIdx = System.Convert.ToInt32(courseIndexText);
 			GameData gameData = GameScene.Instance.GameData;
-			if (holeIdx >= 0 && holeIdx < gameData.Courses.Length)
+			if (courseIdx >= 0 && courseIdx < gameData.Courses.Length)
 			{
-				PlayerData.ParseCourse(gameData.Courses[holeIdx], dataString);
+				PlayerData.ParseCourse(gameData.Courses[courseIdx], dataString);
 				
 				// Mirrored into PlayerPrefs under the same key as the cloud entry.
 				PlayerPrefs.SetString(dataKey, dataString);

@@ -117,10 +117,7 @@ public class CourseUI3D : MonoBehaviour
         // Both texts take the name text's color at full alpha every frame.
         var color = NameText.color;
         color.a = 1f;
-        var localText = LocationText;
-        var nameText = NameText;
-        Color col = color;
-        localText.color = col;
-        nameText.color = col;
+        LocationText.color = color;
+        NameText.color = color;
 	}
 }

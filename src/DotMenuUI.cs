@@ -13,7 +13,7 @@ public class DotMenuUI : MonoBehaviour
 
     public void AddButton(Action<int> callback)
     {
-        var newButton = (Instantiate(ButtonPrefab) as DotMenuButton);
+        var newButton = Instantiate(ButtonPrefab);
         newButton.transform.SetParent(transform, false);
         newButton.transform.localScale = Vector3.one;
         // Indices follow add order: 0, 1, 2 and so on.

@@ -307,19 +307,19 @@ public class GameUI : View {
 
 	IEnumerator UpdateLogo()
 	{
-		int cnt = 0;
+		int framesWaited = 0;
 		float time = 0f;
 		// Waits for Unity's own splash screen, but for at most 2 s.
 		while (Application.isShowingSplashScreen && time < 2f)
 		{
 			yield return null;
 			time += Time.deltaTime;
-			cnt++;
+			framesWaited++;
 		}
 
 		if (Logo != null && !_loadedSplashScene)
 		{
-			bool doMult = false;
+			bool skipRequested = false;
 			float timeMult = 1f;
 
 			// The logo stays until _activeTime reaches 6. A tap or confirm, once past 1, cuts the
@@ -330,10 +330,10 @@ public class GameUI : View {
 
 				if (Input.GetMouseButtonDown(0) || InputHelper.PressedConfirmButton())
 				{
-					doMult = true;
+					skipRequested = true;
 				}
 
-				if (_activeTime > 1f && doMult)
+				if (_activeTime > 1f && skipRequested)
 				{
 					timeMult = 0.2f;
 				}
@@ -386,12 +386,12 @@ public class GameUI : View {
 
 		List<SoundGroupVariation> variations = MasterAudio.GetAllPlayingVariationsInBus("SFX");
 
-		foreach (SoundGroupVariation va in variations)
+		foreach (SoundGroupVariation variation in variations)
 		{
 			// SFX still playing are stopped only when audio is off.
 			if (!GameData.AudioOn)
 			{
-				va.Stop();
+				variation.Stop();
 			}
 		}
 

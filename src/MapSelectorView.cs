@@ -178,7 +178,7 @@ public class MapSelectorView : View
     public StatsEntryUI StatsEntryPrefab;
     public Text QualityText;
 
-    private IEnumerator _courseLockedPromptCouroutine;
+    private IEnumerator _courseLockedPromptCoroutine;
 
     private void Start()
     {
@@ -242,14 +242,14 @@ public class MapSelectorView : View
                 {
                     if (!sceneSelection.Course.IsHidden())
                     {
-                        //find number of holes that are hidden before this one, to calc x offset
-                        int numHiddenHoles = 0;
+                        //find number of courses that are hidden before this one, to calc x offset
+                        int numHiddenCourses = 0;
                         for (int j = 0; j < GameScene.Instance.GameData.Courses.Length; ++j)
                         {
                             CourseData course = GameScene.Instance.GameData.Courses[j];
                             if (course.IsHidden() && sceneSelection.Course.DefaultPosition > course.DefaultPosition)
                             {
-                                numHiddenHoles += 1;
+                                numHiddenCourses += 1;
                             }
                         }
 
@@ -430,14 +430,14 @@ public class MapSelectorView : View
         if (resolution.x > resolution.y)
         {
             _isLandscape = true;
-            var CourseInfoRect = CourseInfoBackgroundPanel.rectTransform.rect;
-            CourseInfoBackgroundPanel.rectTransform.sizeDelta = new Vector2(BGFadeLandscapeWidth, CourseInfoRect.height);
+            var courseInfoRect = CourseInfoBackgroundPanel.rectTransform.rect;
+            CourseInfoBackgroundPanel.rectTransform.sizeDelta = new Vector2(BGFadeLandscapeWidth, courseInfoRect.height);
         }
         else
         {
             _isLandscape = false;
-            var CourseInfoRect = CourseInfoBackgroundPanel.rectTransform.rect;
-            CourseInfoBackgroundPanel.rectTransform.sizeDelta = new Vector2(BGFadePortraitWidth, CourseInfoRect.height);
+            var courseInfoRect = CourseInfoBackgroundPanel.rectTransform.rect;
+            CourseInfoBackgroundPanel.rectTransform.sizeDelta = new Vector2(BGFadePortraitWidth, courseInfoRect.height);
         }
     }
 
@@ -664,9 +664,9 @@ public class MapSelectorView : View
         int numStars = GameScene.Instance.GameData.GetNumStars();
         if (numStars < selector.Course.StarsRequired && !GameScene.Instance.GameData.HasUnlockedAllByCheat)
         {
-            StopGameCoroutine(_courseLockedPromptCouroutine);
+            StopGameCoroutine(_courseLockedPromptCoroutine);
             CourseLockedText.text = string.Format(Localization.Get("LOC_Prompt_CourseLocked"), selector.Course.StarsRequired - numStars);
-            _courseLockedPromptCouroutine = StartGameCoroutine(ShowCourseLockedPrompt());
+            _courseLockedPromptCoroutine = StartGameCoroutine(ShowCourseLockedPrompt());
             return;
         }
 
@@ -978,7 +978,7 @@ public class MapSelectorView : View
             if (avgScore > 0)
                 avgScoreSign = "+";
             CreateStat("LOC_Stats_AverageScore", string.Format("{0}{1}",avgScoreSign, avgScore));
-            System.TimeSpan time = System.TimeSpan.FromSeconds((double) stats.TimePlayed);
+            System.TimeSpan time = System.TimeSpan.FromSeconds(stats.TimePlayed);
             CreateStat("LOC_Stats_TimePlayed", string.Format(Localization.Get("LOC_Stats_TimeFormat"), (int)time.TotalHours, time.Minutes, time.Seconds));
         }
     }
@@ -1960,7 +1960,7 @@ public class MapSelectorView : View
 	{
         PlayOnlineButton.interactable = SocialConfig.IsConnected();
         var nav = DismissMPButton.navigation;
-        nav.selectOnDown = SocialConfig.IsConnected() ? PlayOnlineButton : (Selectable)PlayOfflineButton;
+        nav.selectOnDown = SocialConfig.IsConnected() ? PlayOnlineButton : PlayOfflineButton;
         DismissMPButton.navigation = nav;
         PlayOnlineButtonGroup.alpha = SocialConfig.IsConnected() ? 1f : 0.5f;
 		AwaitingConnectionText.gameObject.SetActive(!SocialConfig.IsConnected());

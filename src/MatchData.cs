@@ -74,7 +74,7 @@ public class MatchData
         {
             get 
             {
-                int index = Convert.ToInt32(TileIdx);
+                int index = TileIdx;
                 // 255 is the stored form of -1, so a real surface index of 255 reads back as -1.
                 if(index == 255)
                     index = -1;
@@ -132,15 +132,15 @@ public class MatchData
         /// </summary>
         public void AddShotEvent(bool hasHole, bool inWater, bool OOB)
         {
-            int evInt = 0;
+            int eventCode = 0;
             if(hasHole)
-                evInt = 1;
+                eventCode = 1;
             else if(inWater)
-                evInt = 2;
+                eventCode = 2;
             else if(OOB)
-                evInt = 3;
+                eventCode = 3;
                 
-            Event = Convert.ToByte(evInt);        
+            Event = Convert.ToByte(eventCode);        
         }
         
         public void AddShotTimeData(Vector3 pos, Vector3 velocity)
@@ -454,10 +454,10 @@ public class MatchData
             // MatchDataBinder also end up here.
             try
             {
-                var obj = (MatchData)binForm.Deserialize(memStream);
-                obj.InitFromData(matchObj);
+                var matchData = (MatchData)binForm.Deserialize(memStream);
+                matchData.InitFromData(matchObj);
                 memStream.Close();
-                return obj;
+                return matchData;
             } 
             catch (SerializationException serEx)
             {
@@ -468,10 +468,10 @@ public class MatchData
         }
         else
         {
-            var obj = new MatchData();
-            obj.Match = matchObj;
-            obj.InitData();
-            return obj;
+            var matchData = new MatchData();
+            matchData.Match = matchObj;
+            matchData.InitData();
+            return matchData;
         }
     }
     
@@ -559,18 +559,18 @@ public class MatchData
         // if we've played the same or less, it stays local
         if(IsLocalPlayerTurn)
         {
-            int lidx = 0;
-            int oidx = 0;
+            int localHolesScored = 0;
+            int opponentHolesScored = 0;
             for(int i = 0; i < 9; ++i)
             {
                 if(PlayerData[_localPlayerIdx].Turns[i].Score > 0)
-                    ++lidx;
+                    ++localHolesScored;
                     
                 if(PlayerData[_opponentPlayerIdx].Turns[i].Score > 0)
-                    ++oidx;
+                    ++opponentHolesScored;
             }
             
-            if(lidx <= oidx)                
+            if(localHolesScored <= opponentHolesScored)                
                 return;
             Debug.Log("should be local but data says no");
         }

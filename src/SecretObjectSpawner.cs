@@ -18,12 +18,12 @@ public class SecretObjectSpawner : MonoBehaviour
 		{
 			if( controllers[i].SecretType == SecretType && !controllers[i].HasBeenFound( Id ) )
 			{
-				SecretObject obj = Object.Instantiate( controllers[i].Prefab, transform.position, transform.rotation );
-				obj.transform.localScale = transform.localScale;
+				SecretObject secret = Object.Instantiate( controllers[i].Prefab, transform.position, transform.rotation );
+				secret.transform.localScale = transform.localScale;
 				// Scale is copied before parenting, so the spawned object ends up with the parent
 				// scale applied on top of its own.
-				obj.transform.parent = transform;
-				obj.Id = Id;
+				secret.transform.parent = transform;
+				secret.Id = Id;
 				break;
 			}
 		}

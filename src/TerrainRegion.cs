@@ -164,8 +164,7 @@ public class TerrainRegion : MonoBehaviour {
 			newVertices[pointer] = Points[i];
 			pointer++;
 			newVertices[pointer] = Points[i];
-			// Top vertex sits 2 units up, the same as RegionHeight.
-			newVertices[pointer].y += 2;
+			newVertices[pointer].y += RegionHeight;
 			pointer++;
 		}
 		

@@ -9,11 +9,11 @@ using System;
 public class TimeSlicer {
     private Queue<int> TicketHolders = new Queue<int>();
     private DateTime lastTimeTicketGiven;
-    private int nextTickedId;
+    private int nextTicketId;
 
     public int TakeTicket() {
         // Ids only count upward and are never reused.
-        return nextTickedId++;
+        return nextTicketId++;
     }
 
     public void AdvanceTicket() {

@@ -87,8 +87,7 @@ public class View : GameObjectExt {
   public static void DeselectAllButtons() {
     // An object named "EventSystem" must exist, otherwise GetComponent is called on null.
     GameObject eventSystem = GameObject.Find("EventSystem");
-    EventSystem eventSystemEventSystem = eventSystem.GetComponent<EventSystem>();
-    eventSystemEventSystem.SetSelectedGameObject(null);
+    eventSystem.GetComponent<EventSystem>().SetSelectedGameObject(null);
   }
 
   public static void PressCurrentButton() {
